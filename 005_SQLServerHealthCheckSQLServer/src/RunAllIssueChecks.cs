@@ -1,0 +1,9 @@
+namespace SQLServerHealthCheck.SQLServer
+{
+    using IssueTypes;
+
+    /// <summary>
+    /// Signature for a method that runs all issue checks with no arguments.
+    /// </summary>
+    public delegate void RunAllIssueChecks();
+}

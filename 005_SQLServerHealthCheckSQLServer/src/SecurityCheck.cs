@@ -1,0 +1,13 @@
+namespace SQLServerHealthCheck.SQLServer
+{
+    /// <summary>
+    /// Empty placeholder with no members.
+    /// </summary>
+    class SecurityCheck
+    {
+
+
+
+
+    }
+}
