@@ -25,7 +25,7 @@ namespace SQLServerHealthCheck.SQLServer
 
                 // When the server is not reachable nothing is done and an empty list comes back,
                 // so an empty result does not prove a backup was written.
-                if (CollectServerAndServiceData.IsSQLServerAccessible(connectionString))
+                if (InstallationCheck.IsSQLServerAccessible(connectionString))
                 {
                     using (SqlConnection sqlConnection = new SqlConnection(connectionString))
                     {
@@ -73,7 +73,7 @@ namespace SQLServerHealthCheck.SQLServer
                 string connectionString = ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"].ToString();
 
 
-                if (CollectServerAndServiceData.IsSQLServerAccessible(connectionString))
+                if (InstallationCheck.IsSQLServerAccessible(connectionString))
                 {
                     using (SqlConnection sqlConnection = new SqlConnection(connectionString))
                     {

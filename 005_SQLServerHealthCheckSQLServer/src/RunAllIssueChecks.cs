@@ -1,6 +1,5 @@
 namespace SQLServerHealthCheck.SQLServer
 {
-    using IssueTypes;
 
     /// <summary>
     /// Signature for a method that runs all issue checks with no arguments.
