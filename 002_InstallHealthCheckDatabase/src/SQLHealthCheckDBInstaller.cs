@@ -64,8 +64,9 @@ namespace InstallHealthCheckDatabase
             try
             {
 
-                // Get the path to the SQL Query
-                string databaseSetupFile = Application.StartupPath + @"\SQLServerHealthCheck.Database.sql";
+                // Get the path to the SQL Query, which ships beside this assembly (installutil's own
+                // folder is the startup path while it runs the setup action)
+                string databaseSetupFile = Path.GetDirectoryName(typeof(SQLHealthCheckDBInstaller).Assembly.Location) + @"\SQLServerHealthCheck.Database.sql";
 
                 // Blank the script's own :setvar lines so that the DefaultDataPath value passed
                 // with -v on the command line is the one SQLCMD uses.
