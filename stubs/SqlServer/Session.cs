@@ -320,7 +320,9 @@ namespace SqlServerStandIn
                 {
                     if (reader.FieldCount == 0)
                     {
-                        reply.Done(doneToken, TokenWriter.DoneCount | TokenWriter.DoneMore, Math.Max(reader.RecordsAffected, 0));
+                        // SqlClient counts the rows of a statement that is not a SELECT (0xC1): INSERT 0xC3, DELETE 0xC4, UPDATE 0xC5.
+                        string verb = Regex.Match(sql, @"^\s*(\w+)").Groups[1].Value.ToUpperInvariant();
+                        reply.Done(doneToken, TokenWriter.DoneCount | TokenWriter.DoneMore, Math.Max(reader.RecordsAffected, 0), verb == "INSERT" ? (ushort)0xC3 : verb == "DELETE" ? (ushort)0xC4 : (ushort)0xC5);
                         return;
                     }
                     var rows = new List<object[]>();

@@ -155,11 +155,11 @@ namespace SqlServerStandIn
             });
         }
 
-        public void Done(byte token, ushort status, long count)
+        public void Done(byte token, ushort status, long count, ushort command = 0xC1)
         {
             w.Write(token);
             w.Write(status);
-            w.Write((ushort)0xC1);
+            w.Write(command);
             w.Write(count);
         }
 

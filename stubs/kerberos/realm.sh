@@ -10,7 +10,7 @@ dir=$(mkdir -p "$1" && cd "$1" && pwd)
 shift
 realm=HEALTHCHECK.TEST
 [ -f "$dir/krb5kdc.pid" ] && kill "$(cat "$dir/krb5kdc.pid")" 2>/dev/null || true
-rm -f "$dir"/principal* "$dir"/*.keytab "$dir"/stash
+rm -f "$dir"/principal* "$dir"/*.keytab "$dir"/stash "$dir"/ccache
 cat > "$dir/krb5.conf" <<CONF
 [libdefaults]
     default_realm = $realm
