@@ -347,18 +347,18 @@ namespace SqlServerStandIn
             }
         }
 
-        private static string DeclaredType(SqliteDataReader reader, int i)
+        /// <summary>The declared type of a column of a table, with its precision and scale; null for an expression.</summary>
+        private string DeclaredType(SqliteDataReader reader, int i)
         {
-            try
+            var schema = reader.GetSchemaTable().Rows[i];
+            if (schema["BaseTableName"] is DBNull || schema["BaseColumnName"] is DBNull) return null;
+            using (var command = sqlite.CreateCommand())
             {
-                // The declared type of a column of a table; null for an expression.
-                var schema = reader.GetSchemaTable();
-                var name = schema.Rows[i]["DataTypeName"] as string;
-                return string.IsNullOrEmpty(name) || schema.Rows[i]["BaseColumnName"] is DBNull ? null : name;
-            }
-            catch (InvalidOperationException)
-            {
-                return null;
+                command.CommandText = "SELECT type FROM pragma_table_info(@table) WHERE name = @column";
+                command.Transaction = transaction;
+                command.Parameters.AddWithValue("@table", schema["BaseTableName"]);
+                command.Parameters.AddWithValue("@column", schema["BaseColumnName"]);
+                return command.ExecuteScalar() as string;
             }
         }
 
