@@ -3,7 +3,7 @@
 # they need from stubs/: a Kerberos realm for Integrated Security, the SQL Server stand-in on 127.0.0.1,
 # and SQLCMD and installutil on PATH. The repository is created by the setup action when it is missing.
 # Under Xvfb where there is no display. State (realm, databases) is kept in .state/ (HEALTHCHECK_STATE).
-set -e
+set -eo pipefail
 cd "$(dirname "$0")"
 root=$PWD
 state=${HEALTHCHECK_STATE:-$root/.state}
@@ -22,9 +22,11 @@ if [ ! -f "$state/data/MSSQLSERVER/sqlserverhealthcheck.db" ]; then
 fi
 case $mode in
     test)
-        runner=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
-        display mono "$runner" tests/SQLServerHealthCheck.Tests/bin/Debug/net48/SQLServerHealthCheck.Tests.dll | tee "$state/tests.log"
-        sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2 \3/p' "$state/tests.log" | { read total errors failed; echo "tests: $((total - errors - failed)) passed, $((errors + failed)) failed"; [ "$((errors + failed))" = 0 ]; }
+        # The runner is copied beside the tests, so that the report forms find Reports\ beside the "program".
+        tests=tests/SQLServerHealthCheck.Tests/bin/Debug/net48
+        cp "$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"/xunit.runner.console/2.9.3/tools/net48/* $tests/
+        display timeout 1500 mono $tests/xunit.console.exe $tests/SQLServerHealthCheck.Tests.dll | tee "$state/tests.log"
+        sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2 \3/p' "$state/tests.log" | { read total errors failed; [ -n "$total" ] && echo "tests: $((total - errors - failed)) passed, $((errors + failed)) failed" && [ "$((errors + failed))" = 0 ]; }
         ;;
     start)
         cd 004_SQLServerHealthCheckPL/bin/Debug/net48 && display mono SQLServerHealthCheck.PL.exe
