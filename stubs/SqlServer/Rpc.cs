@@ -63,10 +63,7 @@ namespace SqlServerStandIn
                         if (length == 4) return new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(bytes, 0)).AddMinutes(BitConverter.ToUInt16(bytes, 2));
                         return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(bytes, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(bytes, 4) / 0.3));
                     }
-                    long n = 0;
-                    for (int i = length - 1; i >= 0; i--) n = (n << 8) | bytes[i];
-                    if (length == 1 || length == 2 || length == 4) n = length == 4 ? BitConverter.ToInt32(bytes, 0) : length == 2 ? BitConverter.ToInt16(bytes, 0) : bytes[0];
-                    return n;
+                    return length == 8 ? BitConverter.ToInt64(bytes, 0) : length == 4 ? BitConverter.ToInt32(bytes, 0) : length == 2 ? BitConverter.ToInt16(bytes, 0) : (long)bytes[0];
                 }
                 case 0x38: return (long)r.ReadInt32();                   // INT4
                 case 0x7F: return r.ReadInt64();                         // INT8

@@ -49,15 +49,24 @@ namespace SqlServerStandIn
                     if (message == null) break;
                     if ((status & 0x08) != 0 && loginDatabase != null && database != loginDatabase) Use(loginDatabase, false);
                     reply = new TokenWriter();
-                    switch (type)
+                    try
                     {
-                        case 0x12: Prelogin(); continue;
-                        case 0x10: Login(message); break;
-                        case 0x01: Batch(message); break;
-                        case 0x03: RemoteProcedureCall(message); break;
-                        case 0x0E: TransactionRequest(message); break;
-                        case 0x06: reply.Done(0xFD, TokenWriter.DoneAttention, 0); break;
-                        default: reply.Message(true, 50000, "Unsupported request type " + type, Instance.ServerName); reply.Done(0xFD, TokenWriter.DoneError, 0); break;
+                        switch (type)
+                        {
+                            case 0x12: Prelogin(); continue;
+                            case 0x10: Login(message); break;
+                            case 0x01: Batch(message); break;
+                            case 0x03: RemoteProcedureCall(message); break;
+                            case 0x0E: TransactionRequest(message); break;
+                            case 0x06: reply.Done(0xFD, TokenWriter.DoneAttention, 0); break;
+                            default: throw new NotSupportedException("request type " + type);
+                        }
+                    }
+                    catch (Exception e) when (!(e is IOException))
+                    {
+                        reply = new TokenWriter();
+                        reply.Message(true, 50000, "The SQL Server stand-in could not answer: " + e.Message, Instance.ServerName);
+                        reply.Done(0xFD, TokenWriter.DoneError, 0);
                     }
                     tds.Send(0x04, reply.ToArray());
                 }
@@ -192,7 +201,7 @@ namespace SqlServerStandIn
             {
                 reply.Message(true, e.Number, e.Message, Instance.ServerName);
             }
-            catch (Exception e) when (e is SqliteException || e is FormatException || e is InvalidCastException || e is NotSupportedException || e is IOException)
+            catch (Exception e)
             {
                 reply.Message(true, 50000, "The SQL Server stand-in could not run: " + Shorten(sql) + " (" + e.Message + ")", Instance.ServerName);
             }
