@@ -250,7 +250,7 @@ namespace SqlServerStandIn
                     var routine = RoutinePattern.Match(statement);
                     if (routine.Success)
                     {
-                        Run("INSERT OR REPLACE INTO __routines(name, kind, body) VALUES (@name, @kind, @body)",
+                        Scalar("INSERT OR REPLACE INTO __routines(name, kind, body) VALUES (@name, @kind, @body)",
                             new SqliteParameter("@name", Sql.Name(routine.Groups[2].Value).ToLowerInvariant()),
                             new SqliteParameter("@kind", routine.Groups[1].Value.ToUpperInvariant().StartsWith("PROC") ? "P" : "F"),
                             new SqliteParameter("@body", routine.Groups[4].Value));
@@ -361,14 +361,8 @@ namespace SqlServerStandIn
         {
             var schema = reader.GetSchemaTable().Rows[i];
             if (schema["BaseTableName"] is DBNull || schema["BaseColumnName"] is DBNull) return null;
-            using (var command = sqlite.CreateCommand())
-            {
-                command.CommandText = "SELECT type FROM pragma_table_info(@table) WHERE name = @column";
-                command.Transaction = transaction;
-                command.Parameters.AddWithValue("@table", schema["BaseTableName"]);
-                command.Parameters.AddWithValue("@column", schema["BaseColumnName"]);
-                return command.ExecuteScalar() as string;
-            }
+            return Scalar("SELECT type FROM pragma_table_info(@table) WHERE name = @column",
+                new SqliteParameter("@table", schema["BaseTableName"]), new SqliteParameter("@column", schema["BaseColumnName"])) as string;
         }
 
         /// <summary>Sends a result set; values are converted to the TDS type of their column.</summary>
@@ -402,17 +396,6 @@ namespace SqlServerStandIn
             else if (t.Contains("BLOB") || t.Contains("BINARY")) { c.Type = 0xA5; }
             else c.Type = 0xE7;
             return c;
-        }
-
-        private void Run(string sql, params SqliteParameter[] parameters)
-        {
-            using (var command = sqlite.CreateCommand())
-            {
-                command.CommandText = sql;
-                command.Transaction = transaction;
-                command.Parameters.AddRange(parameters);
-                command.ExecuteNonQuery();
-            }
         }
 
         private object Scalar(string sql, params SqliteParameter[] parameters)
