@@ -22,12 +22,18 @@ namespace SqlServerStandIn
             else if (sql.Contains("xp_fixeddrives")) Drives();
             else if (sql.Contains("xp_msver")) ServerInfo();
             else if (sql.Contains("SERVERPROPERTY")) ServerProperties();
-            else if (sql.Contains("#Database_BackupDetails")) Databases();
-            else if (sql.Contains("dm_db_index_physical_stats")) Fragmentation(Convert.ToString(parameters.First(p => p.Name.Equals("@DatabaseName", StringComparison.OrdinalIgnoreCase)).Value));
-            else if (sql.Contains("xp_sqlagent_enum_jobs")) AgentJobs();
-            else if (Regex.IsMatch(sql, @"^\s*(exec\s+)?sp_configure\b", RegexOptions.IgnoreCase)) Configure(sql);
+            else if (sql.Contains("#Database_BackupDetails")) Databases(sql);
+            else if (sql.Contains("dm_db_index_physical_stats")) Fragmentation(sql, ParameterValue(parameters, "@DatabaseName"));
+            else if (sql.Contains("xp_sqlagent_enum_jobs")) AgentJobs(sql);
+            else if (sql.Contains("sys.configurations")) ConfigurationValue(sql, parameters);
+            else if (Regex.IsMatch(sql, @"^\s*(exec\s+)?sp_configure\b", RegexOptions.IgnoreCase)) Configure(sql, parameters);
             else return false;
             return true;
+        }
+
+        private static string ParameterValue(List<Parameter> parameters, string name)
+        {
+            return Convert.ToString(parameters.First(p => p.Name.Equals(name, StringComparison.OrdinalIgnoreCase)).Value, CultureInfo.InvariantCulture);
         }
 
         private static Column Col(string name, byte type, byte length = 0, byte precision = 0, byte scale = 0)
@@ -65,11 +71,20 @@ namespace SqlServerStandIn
             }
         }
 
-        /// <summary>sp_configure 'option', value: advanced options need 'show advanced options' on first.</summary>
-        private void Configure(string sql)
+        /// <summary>SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='option' (or a parameter): its value.</summary>
+        private void ConfigurationValue(string sql, List<Parameter> parameters)
         {
-            foreach (Match m in Regex.Matches(sql, @"sp_configure\s+'([^']+)'\s*,\s*(\d+)", RegexOptions.IgnoreCase))
+            var name = Regex.Match(sql, @"name\s*=\s*(?:'([^']+)'|(@\w+))", RegexOptions.IgnoreCase);
+            string option = name.Groups[1].Success ? name.Groups[1].Value : ParameterValue(parameters, name.Groups[2].Value);
+            Send(new[] { Col("", 0x26, 4) }, new List<object[]> { new object[] { Instance.Configuration[option] } });
+        }
+
+        /// <summary>sp_configure 'option', value (a number or a parameter): advanced options need 'show advanced options' on first.</summary>
+        private void Configure(string sql, List<Parameter> parameters)
+        {
+            foreach (Match m in Regex.Matches(sql, @"sp_configure\s+'([^']+)'\s*,\s*(\d+|@\w+)", RegexOptions.IgnoreCase))
             {
+                string value = m.Groups[2].Value.StartsWith("@") ? ParameterValue(parameters, m.Groups[2].Value) : m.Groups[2].Value;
                 string option = m.Groups[1].Value;
                 bool advanced = AdvancedOptions.Contains(option, StringComparer.OrdinalIgnoreCase);
                 if (!Instance.Configuration.ContainsKey(option) || (advanced && Instance.Configuration["show advanced options"] == 0))
@@ -77,7 +92,7 @@ namespace SqlServerStandIn
                     throw new StatementException(15123, "The configuration option '" + option + "' does not exist, or it may be an advanced option.");
                 }
                 int old = Instance.Configuration[option];
-                Instance.Configuration[option] = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
+                Instance.Configuration[option] = int.Parse(value, CultureInfo.InvariantCulture);
                 reply.Message(false, 15457, "Configuration option '" + option + "' changed from " + old + " to " + Instance.Configuration[option] + ". Run the RECONFIGURE statement to install.", Instance.ServerName);
             }
             reply.Done(doneToken, TokenWriter.DoneMore, 0);
@@ -130,15 +145,17 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// The databases script: a row per database file with the latest backup of each kind. A database whose
-        /// collation, owner or settings are NULL (an offline one) builds a NULL query, so it gives no rows.
+        /// collation or settings are NULL (an offline one) builds a NULL query, so it gives no rows; so does a NULL
+        /// owner (its login gone), unless the script makes it an empty one with ISNULL.
         /// </summary>
-        private void Databases()
+        private void Databases(string sql)
         {
+            bool ownerOrEmpty = Regex.IsMatch(sql, @"ISNULL\(\s*@owner", RegexOptions.IgnoreCase);
             var rows = new List<object[]>();
             foreach (var db in Instance.Description.GetProperty("databases").EnumerateArray())
             {
                 string name = Text(db, "name");
-                if (new[] { "collation", "owner", "recovery", "state" }.Any(p => Text(db, p) == null) || Number(db, "compatibility") == null) continue;
+                if (new[] { "collation", "recovery", "state" }.Any(p => Text(db, p) == null) || (Text(db, "owner") == null && !ownerOrEmpty) || Number(db, "compatibility") == null) continue;
                 var backups = db.GetProperty("backups").EnumerateArray().ToList();
                 Func<string, object> latest = type =>
                 {
@@ -150,7 +167,7 @@ namespace SqlServerStandIn
                     string path = Text(file, "path");
                     rows.Add(new object[]
                     {
-                        Number(db, "id"), name, Text(db, "collation"), Text(db, "owner"), Text(db, "recovery"), Text(db, "state"),
+                        Number(db, "id"), name, Text(db, "collation"), Text(db, "owner") ?? "", Text(db, "recovery"), Text(db, "state"),
                         Number(db, "compatibility").Value.ToString(CultureInfo.InvariantCulture), Number(db, "version"), ToMinute(Date(db, "created")),
                         path.Substring(path.LastIndexOf('\\') + 1), Text(file, "filegroup") ?? "LOG", path.Substring(0, 3),
                         (decimal)(file.GetProperty("pages").GetInt32() * 8 / 1024), latest("D"), latest("I"), latest("L")
@@ -166,30 +183,36 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// The fragmentation script for @DatabaseName: a row per fragmented index, ordered by object id (as text)
-        /// descending. Its cursor writes each index's name over every row of the same table, so all of a table's
-        /// rows end with the name of its last index ('NOT-AVAILABLE' for a heap).
+        /// The fragmentation script for @DatabaseName: a row per fragmented index level (only the leaf level when the
+        /// script keeps index_level 0), ordered by object id (as text) descending. Its cursor writes each index's name
+        /// over the rows of that index ('NOT-AVAILABLE' for a heap), or over every row of the same table when its
+        /// update does not key on the index id, so that all of a table's rows end with the name of its last index.
         /// </summary>
-        private void Fragmentation(string databaseName)
+        private void Fragmentation(string sql, string databaseName)
         {
+            bool leafOnly = Regex.IsMatch(sql, @"index_level\s*=\s*0"), byIndex = Regex.IsMatch(sql, @"Index_ID\s*=\s*@IndIDVar1");
             var db = Instance.Description.GetProperty("databases").EnumerateArray().FirstOrDefault(d => string.Equals(Text(d, "name"), databaseName, StringComparison.OrdinalIgnoreCase));
             if (db.ValueKind == JsonValueKind.Undefined) return;
             var rows = new List<object[]>();
             foreach (var table in db.GetProperty("tables").EnumerateArray().OrderByDescending(t => t.GetProperty("id").GetInt32().ToString(CultureInfo.InvariantCulture), StringComparer.Ordinal))
             {
-                var indexes = table.GetProperty("indexes").EnumerateArray().Where(i => i.GetProperty("fragmentation").GetDouble() != 0).ToList();
-                if (indexes.Count == 0) continue;
-                string lastName = Text(indexes.Last(), "name") ?? "NOT-AVAILABLE";
-                foreach (var index in indexes)
+                // Each index's levels: the leaf's fragmentation, then those of the levels above it.
+                var levels = table.GetProperty("indexes").EnumerateArray()
+                    .SelectMany(i => new[] { i.GetProperty("fragmentation").GetDouble() }.Concat(leafOnly || !i.TryGetProperty("upperLevels", out JsonElement u) ? new double[0] : u.EnumerateArray().Select(l => l.GetDouble()))
+                        .Where(f => f != 0).Select(f => new { index = i, fragmentation = f })).ToList();
+                if (levels.Count == 0) continue;
+                string lastName = Text(levels.Last().index, "name") ?? "NOT-AVAILABLE";
+                foreach (var level in levels)
                 {
-                    double fragmentation = Math.Round(index.GetProperty("fragmentation").GetDouble(), 3);
+                    var index = level.index;
+                    double fragmentation = Math.Round(level.fragmentation, 3);
                     string type = Text(index, "type");
                     double limit = type == "HEAP" ? 10.0 : 30.0;
                     string recommendation = type == "HEAP" ? (fragmentation > limit ? "CREATE A CLUSTERED INDEX THEN DROP IT" : "NO ACTION REQUIRED")
                         : type == "CLUSTERED INDEX" || type == "NONCLUSTERED INDEX" ? (fragmentation > limit ? "REBUILD THIS INDEX" : "DEFRAG THIS INDEX") : null;
                     rows.Add(new object[]
                     {
-                        Text(db, "name"), Text(table, "name"), index.GetProperty("id").GetInt32().ToString(CultureInfo.InvariantCulture), lastName, type,
+                        Text(db, "name"), Text(table, "name"), index.GetProperty("id").GetInt32().ToString(CultureInfo.InvariantCulture), byIndex ? Text(index, "name") ?? "NOT-AVAILABLE" : lastName, type,
                         index.GetProperty("sizeMB").GetDecimal().ToString("0.0", CultureInfo.InvariantCulture), (object)Date(index, "statistics") ?? DBNull.Value,
                         fragmentation.ToString("G6", CultureInfo.InvariantCulture), (object)recommendation ?? DBNull.Value
                     });
@@ -205,10 +228,12 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// The agent jobs script: each job joined to its history rows of its last run (step 0); the last run date adds
-        /// run_time and the packed run_duration as seconds, and is cast to varchar; the duration is unpacked from DDHHMMSS.
+        /// run_time unpacked to seconds and the duration (unpacked too, or the packed number as seconds where the script
+        /// adds run_duration itself), and is cast to varchar; the duration is unpacked from DDHHMMSS.
         /// </summary>
-        private void AgentJobs()
+        private void AgentJobs(string sql)
         {
+            bool packedDuration = Regex.IsMatch(sql, @"\+\s*run_duration\s*\)\s*/\s*86400");
             RequireEnabled("Agent XPs", "master.dbo.xp_sqlagent_enum_jobs");
             string[] statuses = { "Fail", "Success", "Retry", "Cancel", "In progress" };
             var rows = new List<object[]>();
@@ -224,11 +249,12 @@ namespace SqlServerStandIn
                     {
                         int date = Number(h.Value, "date").Value, time = Number(h.Value, "time").Value, run = Number(h.Value, "duration").Value;
                         status = statuses[Number(h.Value, "status").Value];
-                        double seconds = time * .36 + (time % 10000) * (.6 - .36) + (time % 100) * (1 - .6) + run;
+                        int runSeconds = run / 1000000 * (3600 * 24) + run / 10000 % 100 * 3600 + run / 100 % 100 * 60 + run % 100;
+                        double seconds = time * .36 + (time % 10000) * (.6 - .36) + (time % 100) * (1 - .6) + (packedDuration ? run : runSeconds);
                         var at = DateTime.ParseExact(date.ToString(CultureInfo.InvariantCulture), "yyyyMMdd", CultureInfo.InvariantCulture).AddMilliseconds(Math.Round(seconds * 300) / 0.3);
                         lastRun = at.ToString("MMM", CultureInfo.InvariantCulture) + " " + at.Day.ToString(CultureInfo.InvariantCulture).PadLeft(2) + " " + at.Year + " "
                             + (at.Hour % 12 == 0 ? 12 : at.Hour % 12).ToString(CultureInfo.InvariantCulture).PadLeft(2) + ":" + at.ToString("mm", CultureInfo.InvariantCulture) + (at.Hour < 12 ? "AM" : "PM");
-                        if (run > 0) duration = run / 1000000 * (3600 * 24) + run / 10000 % 100 * 3600 + run / 100 % 100 * 60 + run % 100;
+                        if (run > 0) duration = runSeconds;
                     }
                     rows.Add(new object[] { Text(job, "name"), Number(job, "enabled") == 1 ? "Enabled" : "Disabled", status, Text(job, "category"), lastRun, duration });
                 }
