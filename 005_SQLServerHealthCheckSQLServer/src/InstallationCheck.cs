@@ -262,9 +262,9 @@ namespace SQLServerHealthCheck.SQLServer
 
         public static void FillServersAndSQLServerServices(List<string> SQLServerInstances, HealthCheckDataContext dc, List<Server> servers)
         {
-            try
+            foreach (String instance in SQLServerInstances)
             {
-                foreach (String instance in SQLServerInstances)
+                try
                 {
                     // Reachability uses Windows authentication against master. Later queries use
                     // the configured template instead.
@@ -311,10 +311,10 @@ namespace SQLServerHealthCheck.SQLServer
                     }
 
                 }
-            }
-            catch (Exception exe)
-            {
-                errors.Add(exe);
+                catch (Exception exe)
+                {
+                    errors.Add(exe);
+                }
             }
         }
 
@@ -330,7 +330,9 @@ namespace SQLServerHealthCheck.SQLServer
                     {
                         conn.Open();
                         // xp_cmdshell needs "show advanced options" to be on. Both settings are
-                        // left enabled afterwards.
+                        // read first and put back as they were once the query below has run.
+                        int advancedOptionsSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='show advanced options'", conn).ExecuteScalar();
+                        int xpCmdShellSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='xp_cmdshell'", conn).ExecuteScalar();
                         string sql = "sp_configure 'show advanced options',1 ;reconfigure;";
                         SqlCommand cmd = new SqlCommand(sql, conn);
                         cmd.ExecuteNonQuery();
@@ -399,12 +401,16 @@ drop table #tmp
                         {
                             server.ProcessorCount = rd.GetInt32(0);
                             server.ProcessorType = rd.GetString(1);
-                            // This holds the raw xp_msver memory value, not a value converted to
-                            // GB.
-                            server.MemoryInGB = rd.GetInt32(2);
+                            // xp_msver gives physical memory in MB.
+                            server.MemoryInGB = rd.GetInt32(2) / 1024;
                             server.OSVersion = rd.GetString(3);
                         }
                         rd.Close();
+
+                        cmd = new SqlCommand("exec sp_configure 'xp_cmdshell', @XpCmdShellSetting ;reconfigure;exec sp_configure 'show advanced options', @AdvancedOptionsSetting ;reconfigure;", conn);
+                        cmd.Parameters.AddWithValue("@XpCmdShellSetting", xpCmdShellSetting);
+                        cmd.Parameters.AddWithValue("@AdvancedOptionsSetting", advancedOptionsSetting);
+                        cmd.ExecuteNonQuery();
                     }
                     dc.SubmitChanges();
                 }
@@ -435,6 +441,10 @@ drop table #tmp
                         SqlCommand cmd = new SqlCommand(sql, conn);
                         cmd.ExecuteNonQuery();
 
+                        // Ole Automation Procedures is read first and put back as it was once the
+                        // query below has run. "show advanced options" stays on, because the drives
+                        // script needs it to switch Ole Automation Procedures itself.
+                        int oleAutomationSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='Ole Automation Procedures'", conn).ExecuteScalar();
                         string sql2 = "sp_configure 'Ole Automation Procedures',1 ;reconfigure;";
                         SqlCommand cmd2 = new SqlCommand(sql2, conn);
                         cmd2.ExecuteNonQuery();
@@ -454,6 +464,10 @@ drop table #tmp
 
                         }
                         rd.Close();
+
+                        cmd2 = new SqlCommand("exec sp_configure 'Ole Automation Procedures', @OleAutomationSetting ;reconfigure;", conn);
+                        cmd2.Parameters.AddWithValue("@OleAutomationSetting", oleAutomationSetting);
+                        cmd2.ExecuteNonQuery();
                     }
                 }
                 dc.SubmitChanges();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
 using SQLServerHealthCheck.Model;
@@ -21,6 +22,18 @@ namespace SQLServerHealthCheck.Tests
             return new HealthCheckDataContext("Server=localhost;Database=SQLServerHealthCheck;Integrated Security=True");
         }
 
+        /// <summary>The value in use of a configuration option of an instance.</summary>
+        private static int Setting(string instance, string option)
+        {
+            using (var conn = new SqlConnection("Server=" + instance + ";Database=master;Integrated Security=True"))
+            {
+                conn.Open();
+                var cmd = new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name=@option", conn);
+                cmd.Parameters.AddWithValue("@option", option);
+                return (int)cmd.ExecuteScalar();
+            }
+        }
+
         [Fact]
         public void InstallationCheckStoresTheServerItsInstancesAndDrivesAndListsAnUnreachableInstance()
         {
@@ -31,7 +44,8 @@ namespace SQLServerHealthCheck.Tests
             var server = Repository().Servers.Single();
             Assert.Equal("localhost", server.Name);
             Assert.Equal(8, server.ProcessorCount);
-            Assert.Equal(32768, server.MemoryInGB);
+            // 32768 MB of memory.
+            Assert.Equal(32, server.MemoryInGB);
             Assert.Equal("Microsoft Windows Server 2019 Standard", server.OSVersion);
             var instances = server.Services.Where(s => s.ServiceTypeID == 1).OrderBy(s => s.Name).ToList();
             Assert.Equal(new[] { "", "sales" }, instances.Select(s => s.Name));
@@ -42,6 +56,9 @@ namespace SQLServerHealthCheck.Tests
             var d = server.ServerDrives.Single(x => x.Drive == 'D');
             Assert.Equal(7.91m, d.FreeSpaceInGB);
             Assert.Equal(100m, d.TotalSpaceInGB);
+            // The options switched on for the queries are back as they were.
+            Assert.Equal(0, Setting("localhost", "xp_cmdshell"));
+            Assert.Equal(0, Setting("localhost", "Ole Automation Procedures"));
         }
 
         [Fact]
