@@ -72,17 +72,21 @@ namespace SQLServerHealthCheck.SQLServer
                     {
                         conn.Open();
 
-                        // Agent XPs must be on for xp_sqlagent_enum_jobs to run. The setting is
-                        // not restored afterwards.
-                        string sql = "sp_configure 'Agent XPs',1 ;reconfigure;";
+                        // Agent XPs must be on for xp_sqlagent_enum_jobs to run, and it is an
+                        // advanced option, so "show advanced options" is switched on first. Both
+                        // are read first and put back as they were once the query below has run.
+                        int advancedOptionsSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='show advanced options'", conn).ExecuteScalar();
+                        int agentXPsSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='Agent XPs'", conn).ExecuteScalar();
+                        string sql = "sp_configure 'show advanced options',1 ;reconfigure;exec sp_configure 'Agent XPs',1 ;reconfigure;";
                         SqlCommand cmd = new SqlCommand(sql, conn);
                         cmd.ExecuteNonQuery();
 
                         // run_time is HHMMSS. Padding to 6 digits makes the join to
                         // sysjobhistory.run_time line up. LastRunDate adds run_time seconds using
-                        // the weights .36/.6/1: 013000 gives 1*3600+30*60 = 5400 s. Duration
-                        // converts DDHHMMSS-packed run_duration into seconds, despite the "ms"
-                        // alias: 10203 gives 1*3600+2*60+3 = 3723.
+                        // the weights .36/.6/1: 013000 gives 1*3600+30*60 = 5400 s, and then the
+                        // run's duration, so it is the time the run ended. Duration converts
+                        // DDHHMMSS-packed run_duration into seconds, despite the "ms" alias: 10203
+                        // gives 1*3600+2*60+3 = 3723.
                         sql = @"	
 
 CREATE TABLE #Temp1
@@ -135,7 +139,7 @@ AS LastRunStatus,
 c.name as Category,
 CAST(
 convert(datetime,cast(h.run_date as varchar))
-+(cast(h.run_time as float)*(.36)+cast(h.run_time%10000 as float)*(.6-.36)+cast(h.run_time%100 as float)*(1-.6)+ run_duration)/86400
++(cast(h.run_time as float)*(.36)+cast(h.run_time%10000 as float)*(.6-.36)+cast(h.run_time%100 as float)*(1-.6)+ (h.run_duration / 1000000) * (3600 * 24) + (h.run_duration / 10000 % 100) * 3600 + (h.run_duration / 100 % 100) * 60 + h.run_duration % 100)/86400
 
 as varchar) as LastRunDate,
 
@@ -195,6 +199,11 @@ drop table #Temp1
                             }
                         }
                         rd.Close();
+
+                        cmd = new SqlCommand("exec sp_configure 'Agent XPs', @AgentXPsSetting ;reconfigure;exec sp_configure 'show advanced options', @AdvancedOptionsSetting ;reconfigure;", conn);
+                        cmd.Parameters.AddWithValue("@AgentXPsSetting", agentXPsSetting);
+                        cmd.Parameters.AddWithValue("@AdvancedOptionsSetting", advancedOptionsSetting);
+                        cmd.ExecuteNonQuery();
                     }
                     dc.SubmitChanges();
                 }

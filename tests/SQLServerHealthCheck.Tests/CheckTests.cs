@@ -116,11 +116,14 @@ namespace SQLServerHealthCheck.Tests
             var maintenance = jobs.Single(j => j.JobName == "Index maintenance");
             Assert.Equal("Fail", maintenance.LastRunStatus);
             Assert.Equal(3723, maintenance.Duration);
-            Assert.Equal("Dec 13 2026  4:20AM", maintenance.LastRunDateTime);
+            // Started at 1:30:00 and ran 1:02:03.
+            Assert.Equal("Dec 13 2026  2:32AM", maintenance.LastRunDateTime);
             var never = jobs.Single(j => j.JobName == "Load sales feed");
             Assert.Equal("Disabled", never.Enabled);
             Assert.Null(never.Duration);
+            // SALES hides the advanced options, as by default; the check shows them for its query only.
             Assert.Equal("Retry", jobs.Single(j => j.JobName == "Stock reconciliation").LastRunStatus);
+            Assert.Equal(0, Setting(@"localhost\SALES", "show advanced options"));
         }
 
         [Fact]
