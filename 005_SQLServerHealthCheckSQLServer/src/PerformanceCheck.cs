@@ -203,7 +203,8 @@ Set @dbname=@DatabaseName";
 
                         // The database name comes in as a parameter and is escaped for both the
                         // bracketed USE and the quoted DB_ID literal. The detailed scan reads
-                        // every page, which can be slow on large databases.
+                        // every page, which can be slow on large databases; only its leaf level
+                        // (index_level 0) is kept, one row per index.
                         strCommand = strCommand + @" 
    Select @Str='Use ['+REPLACE(Ltrim(@dbname), ']', ']]')+'] 
 
@@ -221,7 +222,7 @@ SELECT Distinct DB_Name(Database_id) as ''DatabaseName'',
  STATS_DATE(object_id,index_id) as ''last_updated'',
 	Convert(Varchar,round(Avg_Fragmentation_In_Percent,3)) as ''Avg_Fragmentation_In_Percent''
 		FROM sys.dm_db_index_physical_stats (DB_ID('''+REPLACE(@dbname, '''', '''''') +'''), NULL, NULL, NULL, ''detailed'') 
-		Where Object_id is not null and Avg_Fragmentation_In_Percent <> 0
+		Where Object_id is not null and Avg_Fragmentation_In_Percent <> 0 and index_level = 0
 ) T
 	 group by 	DatabaseName,ObjectId,ObjectName,IndexId,Index_Description,last_updated,Avg_Fragmentation_In_Percent
 '";
@@ -282,11 +283,12 @@ last_updated,
 		where IndID = '+@IndIDVar1+' and ID='+@ObjIDVar1
 		Exec(@Command)
 		
-		Select @Str1=IndNAME from ##IndNAME
+		Set @Str1=(Select IndNAME from ##IndNAME)
 
 	Update ##SQL_FragLIST
 		Set IndexNAME = ISNULL(@Str1,'NOT-AVAILABLE')
 		Where ObjectID=@ObjIDVar1 and 
+		Index_ID=@IndIDVar1 and 
 		DatabaseName=@DBNVar1 
 
 	Fetch Next from CheckFrag into 

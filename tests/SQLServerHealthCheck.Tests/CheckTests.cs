@@ -98,8 +98,9 @@ namespace SQLServerHealthCheck.Tests
             var dc = Repository();
             Assert.Equal(new[] { "HR", "Inventory", "Sales" }, dc.DatabaseTableDetails.Select(t => t.Database.DatabaseName).Distinct().OrderBy(x => x));
             var orders = dc.DatabaseTableDetails.Single(t => t.TableName == "Orders").IndexFragmentationDetails.ToList();
-            // The index with no fragmentation is left out; the rest follow the script's thresholds.
+            // The index with no fragmentation is left out; the rest, at their leaf level, follow the script's thresholds.
             Assert.Equal(new[] { "REBUILD THIS INDEX", "DEFRAG THIS INDEX" }, orders.OrderBy(i => i.IndexType).Select(i => i.Recommendation));
+            Assert.Equal(new[] { "PK_Orders", "IX_Orders_CustomerID" }, orders.OrderBy(i => i.IndexType).Select(i => i.IndexName));
             var heap = dc.DatabaseTableDetails.Single(t => t.TableName == "ImportLog").IndexFragmentationDetails.Single();
             Assert.Equal("CREATE A CLUSTERED INDEX THEN DROP IT", heap.Recommendation);
             Assert.Equal("66.667", heap.Fragmentation);
