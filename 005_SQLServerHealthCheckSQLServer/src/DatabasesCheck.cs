@@ -120,7 +120,8 @@ namespace SQLServerHealthCheck.SQLServer
                         // The batch walks every row of sys.databases and, for each database,
                         // builds dynamic SQL that reads msdb backup history and that database's
                         // own sys.database_files. Quotes are doubled and brackets escaped so that
-                        // names with ' or ] still parse. It returns one row per physical file, so
+                        // names with ' or ] still parse; an owner login that no longer exists
+                        // gives an empty owner. It returns one row per physical file, so
                         // a database with three files comes back as three rows with repeated
                         // database columns.
                         string strCommand = @"
@@ -227,7 +228,7 @@ Set @query='insert into #Database_BackupDetails( DatabaseName,	LatestFullBackup,
 
 
 insert into #Database_FileDetails([DatabaseID],DatabaseName,Collation ,	Create_date ,[Owner],RecoveryModel,State,[CompatibilityLevel] ,Drive,Filegroup,[File],SizeinMB)(
-SELECT	' + cast(@databaseid as varchar(100)) + ','''+REPLACE(@database, '''', '''''') + ''','''+REPLACE(@collation, '''', '''''') + ''','''+ cast(@create_date as varchar(100)) + ''','''+REPLACE(@owner, '''', '''''') + ''','''+REPLACE(@recoveryModel, '''', '''''')+ ''','''+REPLACE(@state, '''', '''''') + ''','''+REPLACE(@CompatibilityLevel, '''', '''''') +''''+ ',Left(df.physical_name,3) AS Drive,ISNULL(f.name,''LOG'') AS FileGroup,
+SELECT	' + cast(@databaseid as varchar(100)) + ','''+REPLACE(@database, '''', '''''') + ''','''+REPLACE(@collation, '''', '''''') + ''','''+ cast(@create_date as varchar(100)) + ''','''+REPLACE(ISNULL(@owner, ''), '''', '''''') + ''','''+REPLACE(@recoveryModel, '''', '''''')+ ''','''+REPLACE(@state, '''', '''''') + ''','''+REPLACE(@CompatibilityLevel, '''', '''''') +''''+ ',Left(df.physical_name,3) AS Drive,ISNULL(f.name,''LOG'') AS FileGroup,
  RIGHT(df.physical_name, CHARINDEX(''\'', REVERSE(df.physical_name))-1) AS [File], 
 							df.size*8/1024  AS SizeInMb
  

@@ -86,7 +86,8 @@ namespace SQLServerHealthCheck.Tests
             Assert.Equal(new System.DateTime(2026, 12, 12, 23, 14, 0), sales.LatestFullBackup);
             Assert.Equal(new System.DateTime(2026, 12, 13, 14, 0, 0), sales.LatestLogBackup);
             Assert.Null(dc.Databases.Single(x => x.DatabaseName == "HR").LatestFullBackup);
-            // The offline database builds no query, so it does not come back.
+            // The offline database builds no query, so it does not come back; Inventory, whose owner login is gone, does.
+            Assert.Equal("", dc.Databases.Single(x => x.DatabaseName == "Inventory").Owner);
             Assert.Equal(new[] { "Inventory", "master", "model", "msdb", "tempdb" }, dc.Databases.Where(x => x.Service.Name == "sales").Select(x => x.DatabaseName).OrderBy(x => x));
         }
 
