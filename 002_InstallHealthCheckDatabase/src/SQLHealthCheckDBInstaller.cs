@@ -55,8 +55,8 @@ namespace InstallHealthCheckDatabase
             base.Install(stateSaver);
             // The "dbname" parameter carries the server name. A missing parameter throws here,
             // outside RunDBSetup's try block, so the install fails instead of showing a message
-            // box.
-            RunDBSetup(Context.Parameters["dbname"].ToString());
+            // box. A setup that failed fails the install too.
+            if (!RunDBSetup(Context.Parameters["dbname"].ToString())) throw new InstallException("The SQLServerHealthCheck database was not created.");
         }
 
         public bool RunDBSetup(string databaseserver)
@@ -76,25 +76,31 @@ namespace InstallHealthCheckDatabase
                 databaseserver = databaseserver.Replace("\\\\", "\\");
                 // Quotes are stripped so the values cannot break out of the quoted arguments.
                 string arguments = "-S\"" + databaseserver.Replace("\"", string.Empty) + "\" -vDefaultDataPath=\"" + this.GetDataFilePath(databaseserver).Replace("\"", string.Empty) + "\" -i\"" + databaseSetupFile + "\"";
-                arguments = arguments.Replace("\\\\", "\\");
+                // Doubled backslashes are collapsed; then a backslash that ends a quoted value, as
+                // the data path always does, is doubled so that it does not escape the closing quote.
+                arguments = arguments.Replace("\\\\", "\\").Replace("\\\"", "\\\\\"");
                 ProcessStartInfo startInfo = new ProcessStartInfo("SQLCMD", arguments);
                 startInfo.UseShellExecute = false;
                 startInfo.CreateNoWindow = true;
                 startInfo.RedirectStandardOutput = true;
-                Process sqlProc = new Process();
-                sqlProc.StartInfo = startInfo;
-                // The process is not waited on; only the sleep below gives it time to finish.
-                sqlProc.Start();
+                using (Process sqlProc = new Process())
+                {
+                    sqlProc.StartInfo = startInfo;
+                    sqlProc.Start();
 
-                // Give the database time to be created.
-                // This time my vary depending on how fast the server is.
-                System.Threading.Thread.Sleep(10000);
+                    // Wait for SQLCMD to create the database, reading its output so that a full pipe
+                    // cannot stall it; a run that fails is an error.
+                    string output = sqlProc.StandardOutput.ReadToEnd();
+                    sqlProc.WaitForExit();
+                    if (sqlProc.ExitCode != 0) throw new Exception("SQLCMD exited with code " + sqlProc.ExitCode + ": " + output);
+                }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message.ToString() + "    " + ex.StackTrace.ToString());
+                return false;
             }
-            // Always returns true; errors are only shown to the user.
+            // Returns false when the setup failed; the error is shown to the user.
             return true;
         }
         private string GetDataFilePath(string databaseserver)
@@ -105,19 +111,21 @@ namespace InstallHealthCheckDatabase
             connectionBuilder.InitialCatalog = "master";
             // Connects with the Windows identity of the installing account.
             connectionBuilder.IntegratedSecurity = true;
-            SqlConnection SqlConn = new SqlConnection(connectionBuilder.ConnectionString);
-            SqlConn.Open();
-            // Cuts master's primary file path just before its logical name to leave the folder,
-            // e.g. "C:\Data\master.mdf" with name "master" gives "C:\Data\". If the name does not
-            // appear in the path, the result is an empty string.
-            SqlCommand SqlComm = new SqlCommand("select SUBSTRING([filename],0, CHARINDEX([name],[filename],0)) as DataFilePath from sys.sysaltfiles where dbid=1 and fileid=1", SqlConn);
-            SqlDataReader DataReader = SqlComm.ExecuteReader();
-            // With no row, an empty path is returned and passed on as the data path.
-            if (DataReader.Read())
+            using (SqlConnection SqlConn = new SqlConnection(connectionBuilder.ConnectionString))
             {
-                databasepath = DataReader["DataFilePath"].ToString();
+                SqlConn.Open();
+                // Cuts master's primary file path just before its logical name to leave the folder,
+                // e.g. "C:\Data\master.mdf" with name "master" gives "C:\Data\". If the name does not
+                // appear in the path, the result is an empty string.
+                SqlCommand SqlComm = new SqlCommand("select SUBSTRING([filename],0, CHARINDEX([name],[filename],0)) as DataFilePath from sys.sysaltfiles where dbid=1 and fileid=1", SqlConn);
+                SqlDataReader DataReader = SqlComm.ExecuteReader();
+                // With no row, an empty path is returned and passed on as the data path.
+                if (DataReader.Read())
+                {
+                    databasepath = DataReader["DataFilePath"].ToString();
+                }
+                DataReader.Close();
             }
-            DataReader.Close();
             return databasepath;
         }
         public void ReplaceInFile(string filePath, string searchText, string replaceText)
