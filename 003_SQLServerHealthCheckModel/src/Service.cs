@@ -74,15 +74,14 @@ namespace SQLServerHealthCheck.Model
 
 		/// <summary>
 		/// Builds the connection-style instance name, e.g. Server.Name "DB01" with Name "SQL2"
-		/// gives "DB01\SQL2"; an empty Name gives just "DB01".
+		/// gives "DB01\SQL2"; an empty or null Name gives just "DB01".
 		/// </summary>
 		public string InstanceName
 		{
 			get
 			{
-				// Needs Server loaded; a null Server throws here. A null Name is not equal to ""
-				// and so yields "DB01\" plus nothing.
-				return this.Name != "" ? this.Server.Name + @"\" + this.Name : this.Server.Name;
+				// Needs Server loaded; a null Server throws here. A null Name counts as empty.
+				return !string.IsNullOrEmpty(this.Name) ? this.Server.Name + @"\" + this.Name : this.Server.Name;
 			}
 		}
 
