@@ -115,7 +115,8 @@ namespace SQLServerHealthCheck.PL
         /// <summary>
         /// Fills the list from the instances that SqlDataSourceEnumerator finds on the network,
         /// checking each with a Windows-authenticated connection to master. Each row becomes
-        /// "server\instance", taken from the first two columns of the enumerator's table. An
+        /// "server\instance", taken from the first two columns of the enumerator's table, or just
+        /// "server" for a default instance, whose instance name is empty. An
         /// instance that can't be reached is still listed, but with the "off" icon and a message
         /// box for each one.
         /// </summary>
@@ -126,7 +127,7 @@ namespace SQLServerHealthCheck.PL
 
             for (int i = 0; i < table.Rows.Count; i++)
             {
-                string strSQLInstance = table.Rows[i][0].ToString() + "\\" + table.Rows[i][1].ToString();
+                string strSQLInstance = table.Rows[i][0].ToString() + (table.Rows[i][1].ToString() == "" ? "" : "\\" + table.Rows[i][1].ToString());
                 lstSQLInstances.Items.Add(strSQLInstance);
                 if (SQLServer.InstallationCheck.IsSQLServerAccessible("Server=" + strSQLInstance + ";database=master;Integrated Security=True"))
                 {
