@@ -80,7 +80,7 @@ namespace SQLServerHealthCheck.SQLServer
                             Database database = null;
                             // Databases are matched to stored ones by name only. For a database
                             // already stored, its settings and backup dates are not refreshed;
-                            // only the file row below is appended.
+                            // only a file row it does not hold yet is added below.
                             if (service.Databases.Count(d => d.DatabaseName ==rd[1].ToString()) == 0)
                             {
                                 database = new Database();
@@ -121,7 +121,7 @@ namespace SQLServerHealthCheck.SQLServer
                             // null at 12 means the left join found no file details, as for an
                             // offline database or one whose files could not be read.
                             int fileDataoffset = 12;
-                            if (!rd.IsDBNull(fileDataoffset))
+                            if (!rd.IsDBNull(fileDataoffset) && database.DatabaseFiles.Count(f => f.File == rd[fileDataoffset].ToString()) == 0)
                             {
                                 var dbFile = new DatabaseFile();
                                 dbFile.File = rd[fileDataoffset].ToString();
@@ -131,7 +131,8 @@ namespace SQLServerHealthCheck.SQLServer
                                 // arithmetic. For example, 1000 pages gives 8000/1024 = 7 MB, and
                                 // the fraction is dropped.
                                 dbFile.SizeInMb = rd.GetDecimal(fileDataoffset + 3);
-                                // The column loaded here is sys.database_files.is_percent_growth.
+                                // The column loaded here is true when sys.database_files.growth is
+                                // not 0, whether the file grows by a percentage or a fixed size.
                                 System.Data.SqlTypes.SqlBoolean autoGrowth = rd.GetBoolean(fileDataoffset + 4);
                                 if (!autoGrowth.IsNull)
                                     dbFile.AutoGrowth = autoGrowth.Value;
@@ -277,7 +278,7 @@ namespace SQLServerHealthCheck.SQLServer
 	                                '''+ REPLACE(@database,'''','''''') + ''',
 	                                '''+ ISNULL( @collation,'')  + ''',
 	                                '''+ cast(@create_date as varchar(100)) + ''',
-	                                '''+ REPLACE(@owner,'''','''''') + ''',
+	                                '''+ REPLACE(ISNULL(@owner,''),'''','''''') + ''',
 	                                '''+@recoveryModel+ ''',
 	                                '''+@state + ''',
 	                                '''+@CompatibilityLevel + ''',
@@ -351,7 +352,7 @@ namespace SQLServerHealthCheck.SQLServer
 			                                ISNULL(f.name,''LOG'') AS FileGroup,
 			                                RIGHT(df.physical_name, CHARINDEX(''\'', REVERSE(df.physical_name))-1) AS [File], 
 			                                df.size*8/1024  AS SizeInMb,
-                                            df.is_percent_growth AS AutoGrowth,
+                                            CAST(CASE WHEN df.growth > 0 THEN 1 ELSE 0 END AS bit) AS AutoGrowth,
                                             df.max_size AS MaxSize,
                                             df.growth AS GrowthPercent
 		                                FROM         
@@ -425,8 +426,8 @@ namespace SQLServerHealthCheck.SQLServer
         private void CollectSQLServerServiceInfo(Service service)
         {
             // Turns on 'show advanced options' and 'Ole Automation Procedures' server-wide on the
-            // monitored instance before reading its properties. These settings stay in effect
-            // after the connection closes.
+            // monitored instance before reading its properties. 'Ole Automation Procedures' is put
+            // back as it was afterwards.
             try
             {
                 using (SqlConnection cn = new SqlConnection(sqlServerInstance.GetConnectionString("master")))
@@ -438,6 +439,7 @@ namespace SQLServerHealthCheck.SQLServer
                     commandsqltoAdvancedProperties.ExecuteNonQuery();
 
 
+                    int oleAutomationSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='Ole Automation Procedures'", cn).ExecuteScalar();
                     String sqltoOAProperties = "sp_configure 'Ole Automation Procedures',1 ;reconfigure with override;";
                     SqlCommand commandOA = new SqlCommand(sqltoOAProperties, cn);
                     commandOA.ExecuteNonQuery();
@@ -459,6 +461,10 @@ namespace SQLServerHealthCheck.SQLServer
                         service.Description = rd["Productlevel"].ToString();
                     }
                     rd.Close();
+
+                    commandOA = new SqlCommand("exec sp_configure 'Ole Automation Procedures', @OleAutomationSetting ;reconfigure with override;", cn);
+                    commandOA.Parameters.AddWithValue("@OleAutomationSetting", oleAutomationSetting);
+                    commandOA.ExecuteNonQuery();
                 }
                 // Uses the context created in Collect, so Collect must have run first on this
                 // instance.

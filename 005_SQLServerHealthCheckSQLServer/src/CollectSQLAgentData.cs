@@ -60,16 +60,21 @@ namespace SQLServerHealthCheck.SQLServer
                             using (SqlConnection conn = new SqlConnection(sqlServerInstance.GetConnectionString("master")))
                             {
                                 conn.Open();
-                                // Changes server configuration to turn on Agent XPs. The query
-                                // below calls xp_sqlagent_enum_jobs, which needs them.
-                                string cmdText1 = "sp_configure 'Agent XPs',1 ;reconfigure;";
+                                // Turns on Agent XPs, an advanced option, so "show advanced
+                                // options" first. The query below calls xp_sqlagent_enum_jobs, which
+                                // needs them. Both are read first and put back as they were once the
+                                // query has run.
+                                int advancedOptionsSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='show advanced options'", conn).ExecuteScalar();
+                                int agentXPsSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='Agent XPs'", conn).ExecuteScalar();
+                                string cmdText1 = "sp_configure 'show advanced options',1 ;reconfigure;exec sp_configure 'Agent XPs',1 ;reconfigure;";
                                 SqlCommand cmd1 = new SqlCommand(cmdText1, conn);
                                 cmd1.ExecuteNonQuery();
 
                                 // Pads the agent's HHMMSS times to six digits so they join to
                                 // sysjobhistory.run_time, and uses only job outcome rows (step_id
-                                // 0). Duration is converted from the HHMMSS-packed run_duration to
-                                // seconds, for example 13005 gives 1*3600+30*60+5 = 5405. A
+                                // 0). LastRunDate is the run's start plus its duration, so the time
+                                // it ended. Duration is converted from the HHMMSS-packed run_duration
+                                // to seconds, for example 13005 gives 1*3600+30*60+5 = 5405. A
                                 // duration of 0 gives NULL.
                                 string query = @"	
 
@@ -123,7 +128,7 @@ AS LastRunStatus,
 c.name as Category,
 CAST(
 convert(datetime,cast(h.run_date as varchar))
-+(cast(h.run_time as float)*(.36)+cast(h.run_time%10000 as float)*(.6-.36)+cast(h.run_time%100 as float)*(1-.6)+ run_duration)/86400
++(cast(h.run_time as float)*(.36)+cast(h.run_time%10000 as float)*(.6-.36)+cast(h.run_time%100 as float)*(1-.6)+ (h.run_duration / 1000000) * (3600 * 24) + (h.run_duration / 10000 % 100) * 3600 + (h.run_duration / 100 % 100) * 60 + h.run_duration % 100)/86400
 
 as varchar) as LastRunDate,
 
@@ -186,6 +191,11 @@ drop table #Temp1
                                     }
                                 }
                                 rd.Close();
+
+                                cmd1 = new SqlCommand("exec sp_configure 'Agent XPs', @AgentXPsSetting ;reconfigure;exec sp_configure 'show advanced options', @AdvancedOptionsSetting ;reconfigure;", conn);
+                                cmd1.Parameters.AddWithValue("@AgentXPsSetting", agentXPsSetting);
+                                cmd1.Parameters.AddWithValue("@AdvancedOptionsSetting", advancedOptionsSetting);
+                                cmd1.ExecuteNonQuery();
                             }
                             // New job rows are saved only after the reader has finished. An
                             // exception before this point means nothing is saved for this

@@ -106,10 +106,9 @@ namespace SQLServerHealthCheck.SQLServer
                         else
                         {
                             server = (from s in dc.Servers where s.Name == serverName select s).First();
-                            // This compares against the full instance name as given, while stored
-                            // names are lowercased and have the host stripped, so an existing
-                            // service can fail to match here and a second row gets added.
-                            service = server.Services.FirstOrDefault(s2 => s2.Name == sqlServerInstance.InstanceName);
+                            // Stored names are lowercased and have the host stripped, so the
+                            // instance part is compared the same way.
+                            service = server.Services.FirstOrDefault(s2 => s2.Name == (sqlServerInstance.InstanceName.ToLower().Split('\\').Length == 2 ? sqlServerInstance.InstanceName.ToLower().Split('\\')[1] : ""));
 
                             //Check for a new service
                             if (service == null)
@@ -163,9 +162,9 @@ namespace SQLServerHealthCheck.SQLServer
                     Service service = server.Services.First(s => s.ServiceTypeID == (int)ManagedServiceType.SqlServer && s.ServiceTypeID != null);
                     
                         // If it can connect
-                        if (IsSQLServerAccessible(ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"].Replace("{SQLServerInstance}", service.InstanceName).Replace("{Database}", "Master")))
+                        if (IsSQLServerAccessible(sqlServerInstance.GetConnectionString("Master")))
                         {
-                            using (SqlConnection conn = new SqlConnection(ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"].Replace("{SQLServerInstance}", service.InstanceName).Replace("{Database}", "Master")))
+                            using (SqlConnection conn = new SqlConnection(sqlServerInstance.GetConnectionString("Master")))
                             {
                                 conn.Open();
 
@@ -350,6 +349,10 @@ namespace SQLServerHealthCheck.SQLServer
                     {
                         conn.Open();
 
+                        // xp_cmdshell is read first and put back as it was once the query below
+                        // has run. The advanced options stay shown, because the drives script
+                        // needs them to switch Ole Automation Procedures itself.
+                        int xpCmdShellSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='xp_cmdshell'", conn).ExecuteScalar();
 
                         //Enable the advanced options so that xp_cmdshell can be configured
                         string cmdstring =
@@ -425,13 +428,16 @@ drop table #tmp
                         {
                             server.ProcessorCount = reader.GetInt32(0);
                             server.ProcessorType = reader.GetString(1);
-                            // The value is xp_msver's PhysicalMemory number, stored as it is
-                            // without any unit conversion.
-                            server.MemoryInGB = reader.GetInt32(2);
+                            // xp_msver gives physical memory in MB.
+                            server.MemoryInGB = reader.GetInt32(2) / 1024;
                             server.OSVersion = reader.GetString(3);
                         }
 
                         reader.Close();
+
+                        cmd = new SqlCommand("exec sp_configure 'xp_cmdshell', @XpCmdShellSetting ;reconfigure with override;", conn);
+                        cmd.Parameters.AddWithValue("@XpCmdShellSetting", xpCmdShellSetting);
+                        cmd.ExecuteNonQuery();
                     }
 
 
@@ -463,6 +469,9 @@ drop table #tmp
                     cmd.ExecuteNonQuery();
 
 
+                    // Ole Automation Procedures is read first and put back as it was once the
+                    // query below has run.
+                    int oleAutomationSetting = (int)new SqlCommand("SELECT CAST(value_in_use as int) FROM sys.configurations WHERE name='Ole Automation Procedures'", conn).ExecuteScalar();
                     cmdstring =
                     "sp_configure 'Ole Automation Procedures',1 ;reconfigure with override;";
 
@@ -486,6 +495,10 @@ drop table #tmp
                     }
 
                     reader.Close();
+
+                    cmd = new SqlCommand("exec sp_configure 'Ole Automation Procedures', @OleAutomationSetting ;reconfigure with override;", conn);
+                    cmd.Parameters.AddWithValue("@OleAutomationSetting", oleAutomationSetting);
+                    cmd.ExecuteNonQuery();
                     
                 }
 
@@ -582,7 +595,7 @@ drop table #tmp
                                                         FROM sys.configurations
 														
 														INSERT INTO #TMPConfigs
-                                                        SELECT 'MixedModeEnabled',SERVERPROPERTY('IsIntegratedSecurityOnly') AS [Value],null,null
+                                                        SELECT 'MixedModeEnabled',1 - CAST(SERVERPROPERTY('IsIntegratedSecurityOnly') AS int) AS [Value],null,null
                                                         
                                                         SELECT *
                                                         FROM #TMPConfigs
