@@ -156,9 +156,9 @@ namespace SQLServerHealthCheck.SQLServer
 
                         // sp_spaceused returns its sizes as text such as "1234 KB". The final
                         // SELECT strips "KB" so they cast to decimal kilobytes, and rows come back
-                        // largest first. Tables appear under their bare name without schema, so
-                        // same-named tables in different schemas are stored as separate rows that
-                        // share one name.
+                        // largest first. Each table is passed to sp_spaceused with its schema, but
+                        // comes back under its bare name, so same-named tables in different
+                        // schemas are stored as separate rows that share one name.
                         string tsql = @"CREATE TABLE #spaceused
                                                 (
                                                     Name nvarchar(255),
@@ -171,7 +171,7 @@ namespace SQLServerHealthCheck.SQLServer
                                                 DECLARE @table_name nvarchar(255) 
 
                                                 DECLARE tables_cursor CURSOR LOCAL FORWARD_ONLY FOR
-                                                    SELECT name FROM sysobjects WHERE type='U'
+                                                    SELECT QUOTENAME(SCHEMA_NAME(uid)) + '.' + QUOTENAME(name) FROM sysobjects WHERE type='U'
                                                 OPEN tables_cursor
                                                 FETCH NEXT FROM tables_cursor INTO @table_name
                                                 WHILE @@FETCH_STATUS = 0
@@ -313,7 +313,7 @@ namespace SQLServerHealthCheck.SQLServer
 
 
                                 Set @dbname=@databaseName 
-                                          Select @Str='Use ['+Ltrim(@dbname)+'] 
+                                          Select @Str='Use ['+REPLACE(Ltrim(@dbname), ']', ']]')+'] 
 
                                           select 	DatabaseName,
                                                     ObjectId,
@@ -330,8 +330,8 @@ namespace SQLServerHealthCheck.SQLServer
                                             avg_record_size_in_bytes , record_count,
                                             STATS_DATE(object_id,index_id) as ''last_updated'',
                                             Convert(Varchar,round(Avg_Fragmentation_In_Percent,3)) as ''Avg_Fragmentation_In_Percent''
-                                            FROM sys.dm_db_index_physical_stats (DB_ID('''+@dbname +'''), NULL, NULL, NULL, ''detailed'') 
-                                            Where Object_id is not null and Avg_Fragmentation_In_Percent <> 0
+                                            FROM sys.dm_db_index_physical_stats (DB_ID('''+REPLACE(@dbname, '''', '''''') +'''), NULL, NULL, NULL, ''detailed'') 
+                                            Where Object_id is not null and Avg_Fragmentation_In_Percent <> 0 and index_level = 0
                                             ) T
                                             group by 	DatabaseName,ObjectId,ObjectName,IndexId,Index_Description,last_updated,Avg_Fragmentation_In_Percent
                                             '
@@ -388,17 +388,19 @@ namespace SQLServerHealthCheck.SQLServer
                                             While (@@Fetch_Status=0)
                                             Begin
 												Truncate Table ##IndName
-												Exec('Insert into ##IndNAME Select [Name],[is_primary_key] from ['+@DBNVar1+'].Sys.IndeXes  
-												where Index_id = '+@IndIDVar1+' and object_id='+@ObjIDVar1)
+												Set @Command = 'Insert into ##IndNAME Select [Name],[is_primary_key] from ['+REPLACE(@DBNVar1, ']', ']]')+'].Sys.IndeXes  
+												where Index_id = '+@IndIDVar1+' and object_id='+@ObjIDVar1
+												Exec(@Command)
 			
-												Select @Str1=IndNAME from ##IndNAME
-												Select @BIT = Is_PK from ##IndNAME
+												Set @Str1=(Select IndNAME from ##IndNAME)
+												Set @BIT=(Select Is_PK from ##IndNAME)
 												
 												Update ##SQL_FragLIST
 												Set IndexNAME = ISNULL(@Str1,'NOT-AVAILABLE'),
 												Is_PK = ISNULL(@BIT,0)
 												
 												Where ObjectID=@ObjIDVar1 and 
+												Index_ID=@IndIDVar1 and 
 												DatabaseName=@DBNVar1 
 
 												Fetch Next from CheckFrag into 
@@ -437,9 +439,9 @@ namespace SQLServerHealthCheck.SQLServer
 
                         SqlCommand command1 = new SqlCommand(tsql, sqlConnection1);
                         // The database name travels as a parameter and is copied into @dbname
-                        // inside the batch, but it is then concatenated into the dynamic USE and
-                        // DB_ID text. A name that contains a quote or a closing bracket changes
-                        // that text.
+                        // inside the batch; it reaches the dynamic USE, DB_ID and sys.indexes text
+                        // only with its closing brackets or quotes doubled. The detailed scan
+                        // returns a row per index level; only the leaf level (0) is kept.
                         command1.Parameters.AddWithValue("@databaseName", database.DatabaseName);
                         // The batch returns rows only when at least one fragmented index was
                         // found, so an empty result simply adds no indexes; columns are read by
@@ -458,11 +460,11 @@ namespace SQLServerHealthCheck.SQLServer
 
 
                             // The incoming database argument is replaced here by the row's own
-                            // database from the store, and an index is attached only when both
-                            // that database and a table of the same name already exist; a row with
-                            // no match is dropped without an error. FillTables must therefore have
-                            // run first for this database.
-                            database = dc.Databases.FirstOrDefault(db => db.DatabaseName == databaseName);
+                            // database among this service's, and an index is attached only when
+                            // both that database and a table of the same name already exist; a row
+                            // with no match is dropped without an error. FillTables must therefore
+                            // have run first for this database.
+                            database = service.Databases.FirstOrDefault(db => db.DatabaseName == databaseName);
                             if (database != null)
                             {
                                 table = database.Tables.FirstOrDefault(d => d.TableName == tableName);
@@ -551,7 +553,7 @@ namespace SQLServerHealthCheck.SQLServer
                                                 Column_Type VARCHAR(50),
                                                 Size DECIMAL(18,0)
                                                 )
-                                                DECLARE @DatabaseName nvarchar(50)
+                                                DECLARE @DatabaseName nvarchar(128), @DatabaseLiteral nvarchar(256), @DatabaseIdentifier nvarchar(256)
 
                                                 DECLARE GetDatabaseName CURSOR FOR
                                                 SELECT d.name FROM sys.databases d 
@@ -564,7 +566,8 @@ namespace SQLServerHealthCheck.SQLServer
                                                 WHILE @@FETCH_STATUS = 0
 
                                                 BEGIN
-	
+                                                SET @DatabaseLiteral = REPLACE(@DatabaseName, '''', '''''')
+                                                SET @DatabaseIdentifier = REPLACE(@DatabaseName, ']', ']]')
                                                 EXECUTE(
                                                 '
                                                 INSERT #TempColumn
@@ -576,15 +579,15 @@ namespace SQLServerHealthCheck.SQLServer
                                                 Column_Type
                                                 )
                                                 SELECT 
-                                                '''+@DatabaseName+''',
+                                                '''+@DatabaseLiteral+''',
 	                                                t.name AS TableName,	                                             
 	                                                c.name AS ColumnName, 
 	                                                c.max_length AS Size, 
 	                                                st.name AS Column_Type  
                                                 FROM 
-	                                                ['+@DatabaseName+'].sys.tables AS t INNER JOIN	
-	                                                ['+@DatabaseName+'].sys.columns AS c ON c.object_id = t.object_id INNER JOIN	                                                                                                
-	                                                ['+@DatabaseName+'].sys.types st ON c.user_type_id = st.user_type_id
+	                                                ['+@DatabaseIdentifier+'].sys.tables AS t INNER JOIN	
+	                                                ['+@DatabaseIdentifier+'].sys.columns AS c ON c.object_id = t.object_id INNER JOIN	                                                                                                
+	                                                ['+@DatabaseIdentifier+'].sys.types st ON c.user_type_id = st.user_type_id
                                                
                                                 ')
 
@@ -622,22 +625,19 @@ namespace SQLServerHealthCheck.SQLServer
                             // query per column.
                             if (databaseName0 == "" || databaseName != databaseName0)
                             {
-                                database = dc.Databases.FirstOrDefault(d => d.DatabaseName == databaseName);
+                                database = service.Databases.FirstOrDefault(d => d.DatabaseName == databaseName);
                             }
 
                             if (database != null)
                             {
                                 string tableName = reader1[1].ToString();
 
-                                // When the database changes but the table name stays the same, no
-                                // new lookup is done. The previous table is reused.
-                                if (tableName0 == "" || tableName != tableName0)
+                                // The table is looked up again when its name or its database
+                                // changes.
+                                if (tableName0 == "" || tableName != tableName0 || databaseName != databaseName0)
                                 {
-                                    // The table is looked up across all databases in the store by
-                                    // name alone, not within the current database. When two
-                                    // databases share a table name, the first match gets the
-                                    // columns.
-                                    table = dc.Tables.FirstOrDefault(dt => dt.TableName == tableName);
+                                    // The table is looked up by name within the current database.
+                                    table = database.Tables.FirstOrDefault(dt => dt.TableName == tableName);
                                 }
 
                                 if (table != null)
@@ -723,7 +723,7 @@ namespace SQLServerHealthCheck.SQLServer
                                                 Column_Type VARCHAR(50),
                                                 Size DECIMAL(18,0)
                                                 )
-                                                DECLARE @DatabaseName nvarchar(50)
+                                                DECLARE @DatabaseName nvarchar(128), @DatabaseLiteral nvarchar(256), @DatabaseIdentifier nvarchar(256)
 
                                                 DECLARE GetDatabaseName CURSOR FOR
                                                 SELECT d.name FROM sys.databases d 
@@ -736,7 +736,8 @@ namespace SQLServerHealthCheck.SQLServer
                                                 WHILE @@FETCH_STATUS = 0
 
                                                 BEGIN
-	
+                                                SET @DatabaseLiteral = REPLACE(@DatabaseName, '''', '''''')
+                                                SET @DatabaseIdentifier = REPLACE(@DatabaseName, ']', ']]')
                                                 EXECUTE('
                                                 INSERT #TempColumn
                                                 (
@@ -748,18 +749,18 @@ namespace SQLServerHealthCheck.SQLServer
                                                 Column_Type
                                                 )
                                                 SELECT 
-                                                '''+@DatabaseName+''',
+                                                '''+@DatabaseLiteral+''',
 	                                                t.name AS TableName,
 	                                                i.name AS IndexName, 
 	                                                c.name AS ColumnName, 
 	                                                c.max_length AS Size, 
 	                                                st.name AS Column_Type  
                                                 FROM 
-	                                                ['+@DatabaseName+'].sys.index_columns AS ic INNER JOIN
-	                                                ['+@DatabaseName+'].sys.columns AS c ON ic.column_id = c.column_id AND ic.object_id = c.object_id INNER JOIN
-	                                                ['+@DatabaseName+'].sys.tables AS t INNER JOIN
-	                                                ['+@DatabaseName+'].sys.indexes AS i ON i.object_id = t.object_id ON ic.index_id = i.index_id AND ic.object_id = i.object_id INNER JOIN
-	                                                ['+@DatabaseName+'].sys.types st ON c.user_type_id = st.user_type_id
+	                                                ['+@DatabaseIdentifier+'].sys.index_columns AS ic INNER JOIN
+	                                                ['+@DatabaseIdentifier+'].sys.columns AS c ON ic.column_id = c.column_id AND ic.object_id = c.object_id INNER JOIN
+	                                                ['+@DatabaseIdentifier+'].sys.tables AS t INNER JOIN
+	                                                ['+@DatabaseIdentifier+'].sys.indexes AS i ON i.object_id = t.object_id ON ic.index_id = i.index_id AND ic.object_id = i.object_id INNER JOIN
+	                                                ['+@DatabaseIdentifier+'].sys.types st ON c.user_type_id = st.user_type_id
                                                 WHERE     (i.index_id > 0) AND (i.type IN (1, 2)) AND (i.is_primary_key = 0) AND (i.is_unique_constraint = 0) AND (i.is_disabled = 0) AND (i.is_hypothetical = 0) AND 
                                                                 (ic.key_ordinal > 0)
                                                 ORDER BY ic.key_ordinal')
@@ -801,7 +802,7 @@ namespace SQLServerHealthCheck.SQLServer
                             string databaseName = reader1[0].ToString();
                          
 
-                            Database database = dc.Databases.FirstOrDefault(d => d.DatabaseName == databaseName);
+                            Database database = service.Databases.FirstOrDefault(d => d.DatabaseName == databaseName);
                             if (database != null)
                             {
                                 string tableName = reader1[1].ToString();
@@ -820,10 +821,8 @@ namespace SQLServerHealthCheck.SQLServer
                                     if (index != null)
                                     {
                                         string  columnName = reader1[3].ToString();
-                                        // The column is matched by name alone across the whole
-                                        // store, so the first column with that name is linked,
-                                        // whatever its table.
-                                        column = dc.Columns.FirstOrDefault(col => col.Name == columnName);
+                                        // The column is matched by name within the index's table.
+                                        column = table.Columns.FirstOrDefault(col => col.Name == columnName);
 
                                         if (column != null)
                                         {

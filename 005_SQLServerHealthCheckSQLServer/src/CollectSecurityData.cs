@@ -93,9 +93,9 @@ namespace SQLServerHealthCheck.SQLServer
                                     }
                                     login.CreateDate = (result.IsDBNull(2) ? (DateTime?)null : result.GetDateTime(2));
                                     // GetBoolean is called without a null check, so a null
-                                    // is_disabled throws and ends this step. The value read is
-                                    // is_disabled, not a separate enabled flag.
-                                    login.Enabled = result.GetBoolean(3);
+                                    // is_disabled throws and ends this step. A login is enabled
+                                    // when it is not disabled.
+                                    login.Enabled = !result.GetBoolean(3);
 
                                     // Every row returned is added as a new login on each run.
                                     // Nothing here checks for logins already stored for this
@@ -140,16 +140,16 @@ namespace SQLServerHealthCheck.SQLServer
                                 // returns the combined rows. Principal types 'S' and 'U' are kept,
                                 // so roles and other principal kinds are not collected. The
                                 // database name goes into the result as a quoted literal and into
-                                // the FROM clause inside square brackets.
-                                string sql = @"DECLARE @Database nvarchar(50)                                                    
+                                // the FROM clause inside square brackets, escaped for each.
+                                string sql = @"DECLARE @Database nvarchar(128), @DatabaseLiteral nvarchar(256), @DatabaseIdentifier nvarchar(256)                                                    
                                                     
                                                     CREATE TABLE #DatabaseUsers
                                                     (
-                                                       DatabaseName VARCHAR(100),
-                                                       Name VARCHAR(50),
+                                                       DatabaseName VARCHAR(128),
+                                                       Name VARCHAR(128),
                                                        SID  VARBINARY(100),
                                                        CreateDate DATETIME,
-                                                       DefaultScheme VARCHAR(50))
+                                                       DefaultScheme VARCHAR(128))
 
 
 
@@ -167,7 +167,8 @@ namespace SQLServerHealthCheck.SQLServer
                                                     WHILE @@FETCH_STATUS = 0
 
 	                                                    BEGIN
-	
+	                                                    SET @DatabaseLiteral = REPLACE(@Database, '''', '''''')
+	                                                    SET @DatabaseIdentifier = REPLACE(@Database, ']', ']]')
 	                                                    EXECUTE('
 	                                                    INSERT #DatabaseUsers
 	                                                    (
@@ -178,13 +179,13 @@ namespace SQLServerHealthCheck.SQLServer
 		                                                    DefaultScheme
 	                                                    )
 	                                                    SELECT 
-		                                                    ''' + @Database + ''' ,
+		                                                    ''' + @DatabaseLiteral + ''' ,
 		                                                    name, 
 		                                                    sid, 
 		                                                    create_date, 
 		                                                    default_schema_name 
 	                                                    FROM 
-		                                                    [' +@Database+ '].sys.database_principals WHERE type =''S'' OR type = ''U'' ')
+		                                                    [' + @DatabaseIdentifier + '].sys.database_principals WHERE type =''S'' OR type = ''U'' ')
 	
 
 	                                                    FETCH NEXT FROM GetDatabaseName INTO @Database
@@ -336,19 +337,17 @@ namespace SQLServerHealthCheck.SQLServer
                             using (SqlConnection conn = new SqlConnection(sqlServerInstance.GetConnectionString("master")))
                             {
                                 conn.Open();
-                                // Loops over every database with a cursor, but only the
-                                // role-members view carries the bracketed database prefix. The two
-                                // joins to sys.database_principals have no prefix, so inside the
-                                // EXECUTE they resolve against the database the connection is
-                                // currently in, which is master here. The ORDER BY inside each
-                                // EXECUTE only orders that one batch of rows.
-                                string sql = @"DECLARE @Database nvarchar(50)                                                    
+                                // Loops over every database with a cursor; the role-members view
+                                // and both joins to sys.database_principals carry the bracketed
+                                // database prefix, so the names come from that database. The ORDER
+                                // BY inside each EXECUTE only orders that one batch of rows.
+                                string sql = @"DECLARE @Database nvarchar(128), @DatabaseLiteral nvarchar(256), @DatabaseIdentifier nvarchar(256)                                                    
                                                     
                                                             CREATE TABLE #DatabaseUsersRoles
                                                             (
-                                                               DatabaseName VARCHAR(100),
-                                                               DatabaseUser_Name VARCHAR(50),
-                                                               DatabaseUser_Role VARCHAR(50)
+                                                               DatabaseName VARCHAR(128),
+                                                               DatabaseUser_Name VARCHAR(128),
+                                                               DatabaseUser_Role VARCHAR(128)
                                                                )
 
                                                             DECLARE GetDatabaseName CURSOR 
@@ -364,7 +363,8 @@ namespace SQLServerHealthCheck.SQLServer
                                                             WHILE @@FETCH_STATUS = 0
 
                                                                 BEGIN
-
+                                                                SET @DatabaseLiteral = REPLACE(@Database, '''', '''''')
+                                                                SET @DatabaseIdentifier = REPLACE(@Database, ']', ']]')
                                                                 EXECUTE('
                                                                 INSERT #DatabaseUsersRoles
                                                                 (
@@ -374,15 +374,15 @@ namespace SQLServerHealthCheck.SQLServer
             
                                                                 )
                                                                 SELECT 
-                                                                    ''' + @Database + ''' AS DatabaseName,
+                                                                    ''' + @DatabaseLiteral + ''' AS DatabaseName,
                                                                     mp.name AS database_user,
                                                                     rp.name AS database_role 
 			 
            
                                                                 FROM 
-                                                                    [' +@Database+ '].sys.database_role_members drm 
-							                                                        join sys.database_principals rp on drm.role_principal_id = rp.principal_id
-							                                                        join sys.database_principals mp on drm.member_principal_id = mp.principal_id
+                                                                    [' + @DatabaseIdentifier + '].sys.database_role_members drm 
+							                                                        join [' + @DatabaseIdentifier + '].sys.database_principals rp on drm.role_principal_id = rp.principal_id
+							                                                        join [' + @DatabaseIdentifier + '].sys.database_principals mp on drm.member_principal_id = mp.principal_id
                                                                                     WHERE rp.type =''R''
                                                                                     ORDER BY DatabaseName,database_user,database_role')
 
