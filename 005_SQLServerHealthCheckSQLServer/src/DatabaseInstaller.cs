@@ -16,7 +16,7 @@ namespace SQLServerHealthCheck.SQLServer
     {
         /// <summary>
         /// Does nothing when master on the instance cannot be reached; any failure during install
-        /// is swallowed, so the setting stays unchanged.
+        /// is shown to the user, and the setting stays unchanged.
         /// </summary>
         public static void Install(string instanceName)
         {
@@ -30,7 +30,8 @@ namespace SQLServerHealthCheck.SQLServer
                     string sqlScript = Application.StartupPath + "\\Database\\SQLServerHealthCheck.Database.sql";
 
                     FileInfo fi = new FileInfo(sqlScript);
-                    string sql = fi.OpenText().ReadToEnd();
+                    string sql;
+                    using (StreamReader reader = fi.OpenText()) sql = reader.ReadToEnd();
                     // The script carries SQLCMD directives that SMO's ExecuteNonQuery does not
                     // understand, so they are stripped and their variables substituted by hand
                     // before running.
@@ -46,15 +47,17 @@ namespace SQLServerHealthCheck.SQLServer
                     sql = sql.Replace("$(DefaultDataPath)", GetDataFilePath(instanceName));
                     sql = sql.Replace("$(DefaultLogPath)", GetLogFilePath(instanceName));
 
-                    SqlConnection serverConnection = new SqlConnection(masterConnectionString);
-                    Server server = new Server(new ServerConnection(serverConnection));
-                    // Runs on a master connection because the script creates the database itself;
-                    // SMO splits the batch on GO separators.
-                    server.ConnectionContext.ExecuteNonQuery(sql);
+                    using (SqlConnection serverConnection = new SqlConnection(masterConnectionString))
+                    {
+                        Server server = new Server(new ServerConnection(serverConnection));
+                        // Runs on a master connection because the script creates the database itself;
+                        // SMO splits the batch on GO separators.
+                        server.ConnectionContext.ExecuteNonQuery(sql);
+                    }
 
                     Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                     // The ConnectionStringSSHCDatabase key must already exist in the config file,
-                    // otherwise this throws and the catch hides it.
+                    // otherwise this throws and the catch shows it.
                     config.AppSettings.Settings["ConnectionStringSSHCDatabase"].Value = connectionString;
                     config.Save(ConfigurationSaveMode.Modified);
                     // Refreshing makes later AppSettings reads in this process see the new
@@ -62,8 +65,9 @@ namespace SQLServerHealthCheck.SQLServer
                     ConfigurationManager.RefreshSection("appSettings");
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message.ToString());
                 }
             }
         }
@@ -78,19 +82,21 @@ namespace SQLServerHealthCheck.SQLServer
 
             try
             {
-                SqlConnection sqlConn = new SqlConnection("Server=" + databaseserver + ";Database=master;Integrated Security=True");
-                sqlConn.Open();
-
-                // Cuts the file name off master's primary data file, leaving the folder with its
-                // trailing backslash, e.g. "C:\Data\master.mdf" gives "C:\Data\".
-                SqlCommand sqlCmdDataPath = new SqlCommand(@"select SUBSTRING([filename],0, CHARINDEX([name],[filename],0)) as DataFilePath from sys.sysaltfiles where dbid=1 and fileid=1", sqlConn);
-                SqlDataReader reader = sqlCmdDataPath.ExecuteReader();
-
-                if (reader.Read())
+                using (SqlConnection sqlConn = new SqlConnection("Server=" + databaseserver + ";Database=master;Integrated Security=True"))
                 {
-                    datafilePath = reader["DataFilePath"].ToString();
+                    sqlConn.Open();
+
+                    // Cuts the file name off master's primary data file, leaving the folder with its
+                    // trailing backslash, e.g. "C:\Data\master.mdf" gives "C:\Data\".
+                    SqlCommand sqlCmdDataPath = new SqlCommand(@"select SUBSTRING([filename],0, CHARINDEX([name],[filename],0)) as DataFilePath from sys.sysaltfiles where dbid=1 and fileid=1", sqlConn);
+                    SqlDataReader reader = sqlCmdDataPath.ExecuteReader();
+
+                    if (reader.Read())
+                    {
+                        datafilePath = reader["DataFilePath"].ToString();
+                    }
+                    reader.Close();
                 }
-                reader.Close();
 
             }
             catch (SqlException ex)
@@ -107,20 +113,22 @@ namespace SQLServerHealthCheck.SQLServer
 
             try
             {
-                SqlConnection sqlConnLogPath = new SqlConnection("Server=" + databaseserver + ";Database=master;Integrated Security=true");
-                sqlConnLogPath.Open();
-
-                // Same trimming on master's log file; it relies on the log's physical name
-                // containing the logical name, which is not guaranteed.
-                SqlCommand sqlCmdLogPath = new SqlCommand(@"select SUBSTRING([filename],0, CHARINDEX([name],[filename],0))  as LogFilePath from sys.sysaltfiles where dbid=1 and fileid=2", sqlConnLogPath);
-                SqlDataReader reader = sqlCmdLogPath.ExecuteReader();
-
-                if (reader.Read())
+                using (SqlConnection sqlConnLogPath = new SqlConnection("Server=" + databaseserver + ";Database=master;Integrated Security=true"))
                 {
-                    logfilePath = reader["LogFilePath"].ToString();
-                }
+                    sqlConnLogPath.Open();
 
-                reader.Close();
+                    // Same trimming on master's log file; it relies on the log's physical name
+                    // containing the logical name, which is not guaranteed.
+                    SqlCommand sqlCmdLogPath = new SqlCommand(@"select SUBSTRING([filename],0, CHARINDEX([name],[filename],0))  as LogFilePath from sys.sysaltfiles where dbid=1 and fileid=2", sqlConnLogPath);
+                    SqlDataReader reader = sqlCmdLogPath.ExecuteReader();
+
+                    if (reader.Read())
+                    {
+                        logfilePath = reader["LogFilePath"].ToString();
+                    }
+
+                    reader.Close();
+                }
 
             }
             catch (SqlException ex)

@@ -33,7 +33,7 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
                          && (p.Drive == l.Drive)
                          && (p.SizeInMb > 1024)
 
-                         select new { DatabaseId = l.DatabaseID, DatabaseName = l.Database.DatabaseName, logFile = l.File, primFile = p.File };
+                         select new { DatabaseId = l.DatabaseID, DatabaseName = l.Database.DatabaseName, logFile = l.File, primFile = p.File, drive = p.Drive };
 
             foreach (var issue in issues)
             {
@@ -43,7 +43,7 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
                 iss.TargetId = issue.DatabaseId;
                 iss.Description = issueType.Description.Replace("{Database}", issue.DatabaseName)
                     .Replace("{Logfile}", issue.logFile.ToString())
-                    .Replace("{Drive}", issue.primFile.ToString());
+                    .Replace("{Drive}", issue.drive.ToString());
                 hctx.Issues.InsertOnSubmit(iss);
             }
 

@@ -7,8 +7,8 @@ using SQLServerHealthCheck.Model;
 namespace SQLServerHealthCheck.SQLServer.IssueTypes
 {
     /// <summary>
-    /// Flags a database when its service has any database file on the same drive as the file picked
-    /// as tempdb's data file; the result is stored under issue type 3008.
+    /// Flags tempdb when any other database of its service has a file on the same drive as
+    /// tempdb's data file; the result is stored under issue type 3008.
     /// </summary>
     public class DatabaseCheckTempdbAndDataSameDrive : IssueTypeCheckBase
     {
@@ -21,7 +21,7 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
         {
             HealthCheckDataContext dc = new HealthCheckDataContext(ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"]);
             var q1 = from d in dc.Databases
-                     from df in dc.DatabaseFiles
+                     from df in d.DatabaseFiles
                      where df.File.Contains("tempdb.mdf")
                      select d;
             foreach (var l in q1)
@@ -32,11 +32,11 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
                 if (tempDF != null)
                 {
                     tempDrive = tempDF.Drive;
-                    // Counts rows of a cross join, so any positive count raises the issue; the
-                    // count itself is not used.
+                    // Counts the files of the service's other databases on tempdb's drive; any
+                    // positive count raises the issue.
                     cnt = (from d1 in l.Service.Databases
-                           from df in dc.DatabaseFiles
-                           where df.Drive == tempDrive
+                           from df in d1.DatabaseFiles
+                           where df.Drive == tempDrive && d1 != l
                            select d1).Count();
                     if (cnt > 0)
                     {

@@ -41,7 +41,7 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
                 checks.Add(new ServiceCheckTooManyDatabaseOwners());
                 checks.Add(new ServiceCheckTempDBdatafilesLessProcessorsCount());
                 checks.Add(new ServiceCheckOleAutomationEnabled());
-                checks.Add(new ServiceCheckUserConnectionsNotDefault());
+                checks.Add(new ServiceCheckXPcmdshellEnabled());
                 checks.Add(new ServiceCheckMixedAuthenticationMode());
                 checks.Add(new ServiceCheckUserConnectionsNotDefault());
 
@@ -109,16 +109,16 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
 
 
             // Selects databases with neither a full nor a differential backup, together with
-            // databases whose full or differential backup dates are compared against the previous
-            // work day.
+            // databases whose full and differential backups all finished before the previous work
+            // day.
             var issuelist = from d in healthCheckDataContext.Databases
                             where d.LatestDifferentialBackup == null && d.LatestFullBackup == null &&
                             (d.LatestDifferentialBackup == null || d.LatestFullBackup == null) ||
                              d.LatestDifferentialBackup != null && d.LatestFullBackup != null &&
-                            (d.LatestFullBackup >= GetPreviousWorkDay() ||
-                             d.LatestDifferentialBackup >= GetPreviousWorkDay()) ||
+                            (d.LatestFullBackup < GetPreviousWorkDay() &&
+                             d.LatestDifferentialBackup < GetPreviousWorkDay()) ||
                              d.LatestFullBackup != null && d.LatestDifferentialBackup == null &&
-                             (d.LatestFullBackup >= GetPreviousWorkDay())
+                             (d.LatestFullBackup < GetPreviousWorkDay())
                             select d;
             foreach (var item in issuelist)
             {

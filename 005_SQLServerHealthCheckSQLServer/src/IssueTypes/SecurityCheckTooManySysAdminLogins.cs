@@ -45,9 +45,8 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
                     Issue issue = new Issue();
                     issue.IssueType = issueType;
                     issue.TargetId = item.serviceID;
-                    // The grouping key is a service id, so the service is looked up by ServerID
-                    // using that id.
-                    Service service = dc.Services.FirstOrDefault(sn => sn.ServerID == item.serviceID);
+                    // The grouping key is a service id, so the service is looked up by it.
+                    Service service = dc.Services.FirstOrDefault(sn => sn.ServiceID == item.serviceID);
                     issue.Description = issueType.Description.Replace("{InstanceName}", service.InstanceName);
                     dc.Issues.InsertOnSubmit(issue);
                 }
