@@ -18,7 +18,7 @@ trap 'kill $server; kill $(cat "$state/krb5/krb5kdc.pid")' EXIT
 for i in $(seq 1 50); do (echo > /dev/tcp/127.0.0.1/1433) 2>/dev/null && break; sleep 0.2; done
 display() { if [ -n "$DISPLAY" ]; then "$@"; else xvfb-run -a -s "-screen 0 1400x900x24" "$@"; fi; }
 if [ ! -f "$state/data/MSSQLSERVER/sqlserverhealthcheck.db" ]; then
-    (cd 002_InstallHealthCheckDatabase/bin/Debug/net48 && display installutil /dbname=localhost InstallHealthCheckDatabase.dll)
+    (cd InstallHealthCheckDatabase/bin/Debug/net48 && display installutil /dbname=localhost InstallHealthCheckDatabase.dll)
 fi
 case $mode in
     test)
@@ -29,6 +29,6 @@ case $mode in
         sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2 \3/p' "$state/tests.log" | { read total errors failed; [ -n "$total" ] && echo "tests: $((total - errors - failed)) passed, $((errors + failed)) failed" && [ "$((errors + failed))" = 0 ]; }
         ;;
     start)
-        cd 004_SQLServerHealthCheckPL/bin/Debug/net48 && display mono SQLServerHealthCheck.PL.exe
+        cd SQLServerHealthCheck.PL/bin/Debug/net48 && display mono SQLServerHealthCheck.PL.exe
         ;;
 esac
