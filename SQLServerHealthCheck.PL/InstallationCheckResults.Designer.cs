@@ -96,7 +96,7 @@ namespace SQLServerHealthCheck.PL
             this.Controls.Add(this.reportViewer1);
             this.Name = "InstallationCheckResults";
             this.Text = "01 Installation Check Results";
-            this.Load += new System.EventHandler(this._01InstallationCheckResults_Load);
+            this.Load += new System.EventHandler(this.InstallationCheckResults_Load);
             ((System.ComponentModel.ISupportInitialize)(this.ServerandInstancesBindingSource)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.DataSetServerandInstances)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.ServerandDriveDetailsBindingSource)).EndInit();

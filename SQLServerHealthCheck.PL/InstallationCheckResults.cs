@@ -15,7 +15,7 @@ namespace SQLServerHealthCheck.PL
             InitializeComponent();
         }
 
-        private void _01InstallationCheckResults_Load(object sender, EventArgs e)
+        private void InstallationCheckResults_Load(object sender, EventArgs e)
         {
             try
             {
@@ -36,7 +36,7 @@ namespace SQLServerHealthCheck.PL
             }
             catch (Exception ex)
             {
-                InstallationCheck.WriteExceptioninFile("Form:InstallationCheckResults  Method: _01InstallationCheckResults_Load " + ex.Message.ToString());
+                InstallationCheck.WriteExceptioninFile("Form:InstallationCheckResults  Method: InstallationCheckResults_Load " + ex.Message.ToString());
                 MessageBox.Show("SQLServerHealthCheck encountered error while showing Report for InstallationCheck data.Please refer to Exception file for more details", "HealthCheck", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
