@@ -55,7 +55,7 @@ namespace SQLServerHealthCheck.PL
             this.rvPerformanceDetails.Location = new Point(0, 0);
             this.rvPerformanceDetails.Name = "rvPerformanceDetails";
             this.rvPerformanceDetails.ServerReport.ReportServerUrl = new Uri("", UriKind.Relative);
-            this.rvPerformanceDetails.Size = new Size(0x4ed, 0x1e4);
+            this.rvPerformanceDetails.Size = new Size(1261, 484);
             this.rvPerformanceDetails.TabIndex = 0;
             this.DataTablePerformanceDetailsBindingSource.DataMember = "DataTablePerformanceDetails";
             this.DataTablePerformanceDetailsBindingSource.DataSource = this.DataSetPerformanceDetails;
@@ -64,7 +64,7 @@ namespace SQLServerHealthCheck.PL
             this.TableAdapterPerformanceDetails.ClearBeforeFill = true;
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x4ed, 0x1e4);
+            base.ClientSize = new Size(1261, 484);
             base.Controls.Add(this.rvPerformanceDetails);
             base.Name = "PerformanceHealthCheckResults";
             this.Text = "PerformanceHealthCheckResults";
@@ -92,7 +92,7 @@ namespace SQLServerHealthCheck.PL
                 // Errors are written to the exception file and shown in a message box, not
                 // rethrown, so the form still opens with an empty report.
                 InstallationCheck.WriteExceptioninFile("Form:PerformanceHealthCheckResults  Method: PerformanceHealthCheckResults_Load " + exception.Message);
-                MessageBox.Show("SQLServerHealthCheck encountered error while showing Report for PerformanceCheck data.Please refer to Exception file for more details", "HealthCheck", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show("SQLServerHealthCheck encountered error while showing Report for PerformanceCheck data.Please refer to Exception file for more details", "HealthCheck", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }

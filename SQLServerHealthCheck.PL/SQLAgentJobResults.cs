@@ -55,7 +55,7 @@ namespace SQLServerHealthCheck.PL
             this.rvPerformanceSQLAgentJobDetails.Location = new Point(0, 0);
             this.rvPerformanceSQLAgentJobDetails.Name = "rvPerformanceSQLAgentJobDetails";
             this.rvPerformanceSQLAgentJobDetails.ServerReport.ReportServerUrl = new Uri("", UriKind.Relative);
-            this.rvPerformanceSQLAgentJobDetails.Size = new Size(0x4ed, 0x1e4);
+            this.rvPerformanceSQLAgentJobDetails.Size = new Size(1261, 484);
             this.rvPerformanceSQLAgentJobDetails.TabIndex = 0;
             this.DataTableSQLAgentJobDetailsBindingSource.DataMember = "DataTableSQLAgentJobDetails";
             this.DataTableSQLAgentJobDetailsBindingSource.DataSource = this.DataSetSQLAgentJobResults;
@@ -64,7 +64,7 @@ namespace SQLServerHealthCheck.PL
             this.TableAdapterSQLAgentJobDetails.ClearBeforeFill = true;
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x4ed, 0x1e4);
+            base.ClientSize = new Size(1261, 484);
             base.Controls.Add(this.rvPerformanceSQLAgentJobDetails);
             base.Name = "SQLAgentJobResults";
             this.Text = "SQLAgentJobResults";
@@ -92,7 +92,7 @@ namespace SQLServerHealthCheck.PL
                 // Errors are written to the exception file and shown in a message box, not
                 // rethrown, so the form still opens with an empty report.
                 InstallationCheck.WriteExceptioninFile("Form:SQLAgentJobResults  Method: SQLAgentJobResults_Load " + exception.Message);
-                MessageBox.Show("SQLServerHealthCheck encountered error while showing Report for SQLAgentJob check data.Please refer to Exception file for more details", "HealthCheck", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show("SQLServerHealthCheck encountered error while showing Report for SQLAgentJob check data.Please refer to Exception file for more details", "HealthCheck", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }
