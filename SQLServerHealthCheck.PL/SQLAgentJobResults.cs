@@ -18,7 +18,7 @@ namespace SQLServerHealthCheck.PL
         private DataSetSQLAgentJobResults DataSetSQLAgentJobResults;
         private BindingSource DataTableSQLAgentJobDetailsBindingSource;
         private HealthCheckControlPanel hccp;
-        private ReportViewer rvPerformanceSQLAgentJobDetails;
+        private ReportViewer rvSQLAgentJobDetails;
         private DataSetSQLAgentJobResultsTableAdapters.TableAdapterSQLAgentJobDetails TableAdapterSQLAgentJobDetails;
 
         public SQLAgentJobResults(HealthCheckControlPanel controlPanel)
@@ -40,23 +40,23 @@ namespace SQLServerHealthCheck.PL
         {
             this.components = new Container();
             ReportDataSource dataSource = new ReportDataSource();
-            this.rvPerformanceSQLAgentJobDetails = new ReportViewer();
+            this.rvSQLAgentJobDetails = new ReportViewer();
             this.DataTableSQLAgentJobDetailsBindingSource = new BindingSource(this.components);
             this.DataSetSQLAgentJobResults = new DataSetSQLAgentJobResults();
             this.TableAdapterSQLAgentJobDetails = new DataSetSQLAgentJobResultsTableAdapters.TableAdapterSQLAgentJobDetails();
             ((ISupportInitialize)this.DataTableSQLAgentJobDetailsBindingSource).BeginInit();
             ((ISupportInitialize)this.DataSetSQLAgentJobResults).BeginInit();
             base.SuspendLayout();
-            this.rvPerformanceSQLAgentJobDetails.Dock = DockStyle.Fill;
+            this.rvSQLAgentJobDetails.Dock = DockStyle.Fill;
             dataSource.Name = "DataSet1";
             dataSource.Value = this.DataTableSQLAgentJobDetailsBindingSource;
-            this.rvPerformanceSQLAgentJobDetails.LocalReport.DataSources.Add(dataSource);
-            this.rvPerformanceSQLAgentJobDetails.LocalReport.ReportEmbeddedResource = "SQLServerHealthCheck.PL.Reports.SQLAgentJobReports.rdlc";
-            this.rvPerformanceSQLAgentJobDetails.Location = new Point(0, 0);
-            this.rvPerformanceSQLAgentJobDetails.Name = "rvPerformanceSQLAgentJobDetails";
-            this.rvPerformanceSQLAgentJobDetails.ServerReport.ReportServerUrl = new Uri("", UriKind.Relative);
-            this.rvPerformanceSQLAgentJobDetails.Size = new Size(1261, 484);
-            this.rvPerformanceSQLAgentJobDetails.TabIndex = 0;
+            this.rvSQLAgentJobDetails.LocalReport.DataSources.Add(dataSource);
+            this.rvSQLAgentJobDetails.LocalReport.ReportEmbeddedResource = "SQLServerHealthCheck.PL.Reports.SQLAgentJobReports.rdlc";
+            this.rvSQLAgentJobDetails.Location = new Point(0, 0);
+            this.rvSQLAgentJobDetails.Name = "rvSQLAgentJobDetails";
+            this.rvSQLAgentJobDetails.ServerReport.ReportServerUrl = new Uri("", UriKind.Relative);
+            this.rvSQLAgentJobDetails.Size = new Size(1261, 484);
+            this.rvSQLAgentJobDetails.TabIndex = 0;
             this.DataTableSQLAgentJobDetailsBindingSource.DataMember = "DataTableSQLAgentJobDetails";
             this.DataTableSQLAgentJobDetailsBindingSource.DataSource = this.DataSetSQLAgentJobResults;
             this.DataSetSQLAgentJobResults.DataSetName = "DataSetSQLAgentJobResults";
@@ -65,7 +65,7 @@ namespace SQLServerHealthCheck.PL
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(1261, 484);
-            base.Controls.Add(this.rvPerformanceSQLAgentJobDetails);
+            base.Controls.Add(this.rvSQLAgentJobDetails);
             base.Name = "SQLAgentJobResults";
             this.Text = "SQLAgentJobResults";
             base.Load += new EventHandler(this.SQLAgentJobResults_Load);
@@ -83,9 +83,9 @@ namespace SQLServerHealthCheck.PL
                 this.TableAdapterSQLAgentJobDetails.Fill(this.DataSetSQLAgentJobResults.DataTableSQLAgentJobDetails);
                 // Setting ReportPath makes the viewer load the .rdlc file from the Reports folder
                 // beside the executable instead of the embedded resource set at initialisation.
-                this.rvPerformanceSQLAgentJobDetails.LocalReport.ReportPath = Application.StartupPath + @"\Reports\SQLAgentJobReports.rdlc";
+                this.rvSQLAgentJobDetails.LocalReport.ReportPath = Application.StartupPath + @"\Reports\SQLAgentJobReports.rdlc";
                 base.WindowState = FormWindowState.Maximized;
-                this.rvPerformanceSQLAgentJobDetails.RefreshReport();
+                this.rvSQLAgentJobDetails.RefreshReport();
             }
             catch (Exception exception)
             {
