@@ -97,7 +97,7 @@ namespace InstallHealthCheckDatabase
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString() + "    " + ex.StackTrace.ToString());
+                MessageBox.Show(ex.Message + "    " + ex.StackTrace);
                 return false;
             }
             // Returns false when the setup failed; the error is shown to the user.

@@ -33,7 +33,7 @@ namespace SQLServerHealthCheck.PL
             catch (Exception ex)
             {
                 // Only the exception message is logged, without the stack trace.
-                InstallationCheck.WriteExceptioninFile("Form:DatabaseCheckResults  Method: DatabaseCheckResults_Load " + ex.Message.ToString());
+                InstallationCheck.WriteExceptioninFile("Form:DatabaseCheckResults  Method: DatabaseCheckResults_Load " + ex.Message);
                 MessageBox.Show("SQLServerHealthCheck encountered error while showing Report for DatabaseCheck data.Please refer to Exception file for more details", "HealthCheck", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

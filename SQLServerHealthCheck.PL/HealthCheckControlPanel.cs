@@ -82,7 +82,7 @@ namespace SQLServerHealthCheck.PL
             catch (Exception ex)
             {
                 MessageBox.Show("SQLServerHealthCheck encountered error while showing Report for DatabaseCheck data.Please refer to Exception file for more details", "HealthCheck", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                SQLServer.InstallationCheck.WriteExceptioninFile("Form:HealthCheckControlPanel_Load " + " " + "Method: HealthCheckControlPanel_Load " + ex.Message.ToString());
+                SQLServer.InstallationCheck.WriteExceptioninFile("Form:HealthCheckControlPanel_Load " + " " + "Method: HealthCheckControlPanel_Load " + ex.Message);
             }
         }
 
@@ -359,14 +359,14 @@ namespace SQLServerHealthCheck.PL
             {
                 foreach (ListViewItem lstItem in lstSQLInstances.Items)
                 {
-                    SQLServerInstances.Add(lstItem.Text.ToString());
+                    SQLServerInstances.Add(lstItem.Text);
                 }
             }
             else
             {
                 foreach (ListViewItem lstItem in lstSQLInstances.SelectedItems)
                 {
-                    SQLServerInstances.Add(lstItem.Text.ToString());
+                    SQLServerInstances.Add(lstItem.Text);
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace SQLServerHealthCheck.PL
             }
             catch (Exception ex)
             {
-                InstallationCheck.WriteExceptioninFile("Form:InstallationCheckResults  Method: InstallationCheckResults_Load " + ex.Message.ToString());
+                InstallationCheck.WriteExceptioninFile("Form:InstallationCheckResults  Method: InstallationCheckResults_Load " + ex.Message);
                 MessageBox.Show("SQLServerHealthCheck encountered error while showing Report for InstallationCheck data.Please refer to Exception file for more details", "HealthCheck", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

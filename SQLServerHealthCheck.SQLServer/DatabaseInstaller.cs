@@ -67,7 +67,7 @@ namespace SQLServerHealthCheck.SQLServer
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message.ToString());
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace SQLServerHealthCheck.SQLServer
             }
             catch (SqlException ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
 
             return datafilePath;
@@ -133,7 +133,7 @@ namespace SQLServerHealthCheck.SQLServer
             }
             catch (SqlException ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
 
             return logfilePath;

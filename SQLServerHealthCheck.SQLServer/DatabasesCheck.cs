@@ -106,12 +106,12 @@ namespace SQLServerHealthCheck.SQLServer
             // errors and the remaining instances still run.
             try
             {
-                string ConnectionString2 = "Server=" + service.InstanceName.ToString() + ";database=master;Integrated Security=True";
+                string ConnectionString2 = "Server=" + service.InstanceName + ";database=master;Integrated Security=True";
                 // The probe comes first so that an unreachable instance is listed instead of
                 // raising a connection exception.
                 if (InstallationCheck.IsSQLServerAccessible(ConnectionString2) == true)
                 {
-                    string ConnectionString = "Server=" + service.InstanceName.ToString() + ";Database=master;Integrated Security=True";
+                    string ConnectionString = "Server=" + service.InstanceName + ";Database=master;Integrated Security=True";
                     using (SqlConnection conn = new SqlConnection(ConnectionString))
                     {
 
@@ -329,7 +329,7 @@ drop table #Database_BackupDetails
                 {
                     // Unreachable instances are listed here for the report and skip data
                     // collection.
-                    DatabasesCheck.arrDatabaseCheck.Add(service.InstanceName.ToString());
+                    DatabasesCheck.arrDatabaseCheck.Add(service.InstanceName);
                 }
             }
             catch (Exception exc)

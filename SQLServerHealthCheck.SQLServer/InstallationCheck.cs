@@ -268,7 +268,7 @@ namespace SQLServerHealthCheck.SQLServer
                 {
                     // Reachability uses Windows authentication against master. Later queries use
                     // the configured template instead.
-                    if (InstallationCheck.IsSQLServerAccessible("Server=" + instance.ToString() + ";database=master;Integrated Security=True"))
+                    if (InstallationCheck.IsSQLServerAccessible("Server=" + instance + ";database=master;Integrated Security=True"))
                     {
                         Server server;
                         // "host\instance" splits into host and instance name. The name is
@@ -307,7 +307,7 @@ namespace SQLServerHealthCheck.SQLServer
                     }
                     else
                     {
-                        arrInstallationCheck.Add (instance.ToString()) ; 
+                        arrInstallationCheck.Add (instance) ; 
                     }
 
                 }
@@ -431,7 +431,7 @@ drop table #tmp
                 using (SqlConnection conn = new SqlConnection(ConfigurationManager.AppSettings["ConnectionStringTemplate"].Replace("{SQLServerInstance}", service.InstanceName).Replace("{Database}", "master")))
                 {
 
-                    using (SqlConnection conn2 = new SqlConnection("Server=" + instance.ToString() + ";Database=master;Integrated Security=True"))
+                    using (SqlConnection conn2 = new SqlConnection("Server=" + instance + ";Database=master;Integrated Security=True"))
                     {
 
                         conn.Open();

@@ -130,12 +130,12 @@ namespace SQLServerHealthCheck.SQLServer
             // still analysed.
             try
             {
-                string ConnectionString2 = "Server=" + service.InstanceName.ToString() + ";database=master;Integrated Security=True";
+                string ConnectionString2 = "Server=" + service.InstanceName + ";database=master;Integrated Security=True";
                 // If the probe fails, the instance name is added once per user database that was
                 // skipped.
                 if (InstallationCheck.IsSQLServerAccessible(ConnectionString2) == true)
                 {
-                    string ConnectionString = "Server=" + service.InstanceName.ToString() + ";Database=master;Integrated Security=True";
+                    string ConnectionString = "Server=" + service.InstanceName + ";Database=master;Integrated Security=True";
                     using (SqlConnection conn = new SqlConnection(ConnectionString))
                     {
 
@@ -325,7 +325,7 @@ Drop Table ##IndNAME
                         SqlCommand cmd = new SqlCommand(strCommand, conn);
                         // The name is sent as a parameter and not concatenated, so it only reaches
                         // the dynamic SQL through the escaped REPLACE calls.
-                        cmd.Parameters.AddWithValue("@DatabaseName", database.DatabaseName.ToString());
+                        cmd.Parameters.AddWithValue("@DatabaseName", database.DatabaseName);
 
                         //Create reader
                         SqlDataReader rd = cmd.ExecuteReader();
@@ -369,7 +369,7 @@ Drop Table ##IndNAME
                 }
                 else
                 {
-                    PerformanceCheck.arrPerformanceCheck.Add(service.InstanceName.ToString());
+                    PerformanceCheck.arrPerformanceCheck.Add(service.InstanceName);
                 }
 
 

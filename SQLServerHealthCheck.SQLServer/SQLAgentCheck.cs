@@ -66,9 +66,9 @@ namespace SQLServerHealthCheck.SQLServer
             try
             {
                 // An unreachable instance is recorded in arrSQLAgentCheck instead of throwing.
-                if (InstallationCheck.IsSQLServerAccessible("Server=" + service.InstanceName.ToString() + ";database=master;Integrated Security=True"))
+                if (InstallationCheck.IsSQLServerAccessible("Server=" + service.InstanceName + ";database=master;Integrated Security=True"))
                 {
-                    using (SqlConnection conn = new SqlConnection("Server=" + service.InstanceName.ToString() + ";Database=master;Integrated Security=True"))
+                    using (SqlConnection conn = new SqlConnection("Server=" + service.InstanceName + ";Database=master;Integrated Security=True"))
                     {
                         conn.Open();
 
@@ -209,7 +209,7 @@ drop table #Temp1
                 }
                 else
                 {
-                    arrSQLAgentCheck.Add(( service.InstanceName.ToString()) );
+                    arrSQLAgentCheck.Add(service.InstanceName);
                 }
 
             }
