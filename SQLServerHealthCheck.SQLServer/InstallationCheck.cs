@@ -76,9 +76,9 @@ namespace SQLServerHealthCheck.SQLServer
             {
                 // Only servers with a reachable database service (type 1) are queried. Servers
                 // without one get no drive rows.
-                if (server.Services.Count(s => s.ServiceTypeID == 1) > 0)
+                if (server.Services.Count(s => s.ServiceTypeID == (int)ServiceEnum.SQLServer) > 0)
                 {
-                    Model.Service sqlService = server.Services.First(s => s.ServiceTypeID == 1);
+                    Model.Service sqlService = server.Services.First(s => s.ServiceTypeID == (int)ServiceEnum.SQLServer);
                     // The template is filled with the instance and database name. The template
                     // without substitution is also used as the reporting database connection in
                     // GenerateServicesOverview.
@@ -294,7 +294,7 @@ namespace SQLServerHealthCheck.SQLServer
                         #region Add the SQL Server_service
                         Model.Service service = new Model.Service();
                         service.Name = arrsplit.Length == 2 ? arrsplit[1] : "";
-                        service.ServiceTypeID = 1;
+                        service.ServiceTypeID = (int)ServiceEnum.SQLServer;
                         service.Server = server;
                         // Setting service.Server attaches the service to the server's collection,
                         // so it is submitted together with the server.
@@ -323,9 +323,9 @@ namespace SQLServerHealthCheck.SQLServer
         {
             try
             {
-                if (server.Services.Count(s => s.ServiceTypeID == 1) > 0)
+                if (server.Services.Count(s => s.ServiceTypeID == (int)ServiceEnum.SQLServer) > 0)
                 {
-                    Model.Service sqlService = server.Services.First(s => s.ServiceTypeID == 1);
+                    Model.Service sqlService = server.Services.First(s => s.ServiceTypeID == (int)ServiceEnum.SQLServer);
                     using (SqlConnection conn = new SqlConnection(ConfigurationManager.AppSettings["ConnectionStringTemplate"].Replace("{SQLServerInstance}", sqlService.InstanceName).Replace("{Database}", "Master")))
                     {
                         conn.Open();

@@ -53,7 +53,7 @@ namespace SQLServerHealthCheck.SQLServer
             {
                 foreach (Service s in server.Services)
                 {
-                    if (s.ServiceTypeID == 1)
+                    if (s.ServiceTypeID == (int)ServiceEnum.SQLServer)
                     {
                         FillSQLJobDetails(dc, s);
                     }

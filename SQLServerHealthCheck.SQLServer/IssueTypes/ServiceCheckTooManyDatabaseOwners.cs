@@ -17,7 +17,7 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
             // Reads the repository connection saved by DatabaseInstaller.Install.
             String connection = ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"];
             HealthCheckDataContext context = new HealthCheckDataContext(connection); 
-            foreach (var instance in context.Services.Where(s => s.ServiceTypeID == 1)) //SQL Server instances only
+            foreach (var instance in context.Services.Where(s => s.ServiceTypeID == (int)ServiceEnum.SQLServer)) //SQL Server instances only
             {
                 int dbOwnerCount = 0;
                 Issue issue;
