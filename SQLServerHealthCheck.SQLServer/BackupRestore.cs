@@ -19,7 +19,6 @@ namespace SQLServerHealthCheck.SQLServer
             List<Exception> exceptions = new List<Exception>();
             try
             {
-                exceptions = new List<Exception>();
                 string connectionString = ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"].ToString();
 
 
@@ -69,7 +68,6 @@ namespace SQLServerHealthCheck.SQLServer
             List<Exception> exceptions = new List<Exception>();
             try
             {
-                exceptions = new List<Exception>();
                 string connectionString = ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"].ToString();
 
 
