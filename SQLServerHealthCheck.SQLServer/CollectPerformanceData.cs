@@ -27,7 +27,7 @@ namespace SQLServerHealthCheck.SQLServer
         /// Errors from each step are collected into the returned list, and the scan keeps going.
         /// Only a SecurityException is shown to the user instead, and it is not added to the list.
         /// </summary>
-        public List<Exception> Collect(SQLServerInstance SqlServerInstance, bool collectCollectdetails)
+        public List<Exception> Collect(SQLServerInstance SqlServerInstance, bool collectColumnDetails)
         {
             errors = new List<Exception>();
             sqlServerInstance = SqlServerInstance;
@@ -39,7 +39,7 @@ namespace SQLServerHealthCheck.SQLServer
                 dc = new HealthCheckDataContext(ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"].ToString());
                 // Column details depend on the indexes that FillPerformanceData stored, so
                 // performance data is always filled first.
-                if (collectCollectdetails)
+                if (collectColumnDetails)
                 {
                     FillPerformanceData();
                     CollectColumnDetails();
@@ -612,8 +612,8 @@ namespace SQLServerHealthCheck.SQLServer
                         Table table = null;
                         Database database = null;
 
-                        string databaseName0 = "";
-                        string tableName0 = "";
+                        string prevDatabaseName = "";
+                        string prevTableName = "";
 
                         while (reader1.Read())
                         {
@@ -623,7 +623,7 @@ namespace SQLServerHealthCheck.SQLServer
                             // Rows arrive sorted by database, table and column, so the database
                             // lookup is repeated only when the name changes. This saves one store
                             // query per column.
-                            if (databaseName0 == "" || databaseName != databaseName0)
+                            if (prevDatabaseName == "" || databaseName != prevDatabaseName)
                             {
                                 database = service.Databases.FirstOrDefault(d => d.DatabaseName == databaseName);
                             }
@@ -634,7 +634,7 @@ namespace SQLServerHealthCheck.SQLServer
 
                                 // The table is looked up again when its name or its database
                                 // changes.
-                                if (tableName0 == "" || tableName != tableName0 || databaseName != databaseName0)
+                                if (prevTableName == "" || tableName != prevTableName || databaseName != prevDatabaseName)
                                 {
                                     // The table is looked up by name within the current database.
                                     table = database.Tables.FirstOrDefault(dt => dt.TableName == tableName);
@@ -656,8 +656,8 @@ namespace SQLServerHealthCheck.SQLServer
                                     }
                                 }
 
-                                databaseName0 = databaseName;
-                                tableName0 = tableName;
+                                prevDatabaseName = databaseName;
+                                prevTableName = tableName;
                             }
                         }
 
@@ -811,12 +811,12 @@ namespace SQLServerHealthCheck.SQLServer
                                 if (table != null)
                                 {
 
-                                    string IName = reader1[2].ToString();
+                                    string indexName = reader1[2].ToString();
                                     // The index is matched by name among the indexes saved earlier
                                     // by FillIndexes. Only indexes that showed fragmentation were
                                     // saved there, so the columns of other indexes find no match
                                     // and are skipped.
-                                    index = table.Indexes.FirstOrDefault(i => i.IndexName == IName);
+                                    index = table.Indexes.FirstOrDefault(i => i.IndexName == indexName);
 
                                     if (index != null)
                                     {

@@ -34,8 +34,8 @@ namespace SQLServerHealthCheck.SQLServer
             try
             {
                 //Clear all data in History database.
-                HealthCheckDataContext matdc = new HealthCheckDataContext(ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"].ToString() );
-                matdc.ClearAll();
+                HealthCheckDataContext healthCheckDataContext = new HealthCheckDataContext(ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"].ToString() );
+                healthCheckDataContext.ClearAll();
 
             }
             catch (Exception ex)

@@ -16,10 +16,10 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
         public override void Check()
         {
             HealthCheckDataContext ctx = new HealthCheckDataContext(ConfigurationManager.AppSettings["ConnectionStringSSHCDatabase"]);
-            Issue i;
+            Issue issue;
             // Files are paired by database, so a database with two log files and one primary file
             // yields two rows and two issues.
-            var logFilesLager = ctx.DatabaseFiles
+            var logFilesLarger = ctx.DatabaseFiles
                                     .Where(df => df.FileGroup.Contains("LOG"))
                                     .Join(ctx.DatabaseFiles.Where(df => df.FileGroup.Contains("PRIMARY")),
                                             l => l.DatabaseID,
@@ -27,18 +27,18 @@ namespace SQLServerHealthCheck.SQLServer.IssueTypes
                                             (l, p) => new { l = l, p = p })
                                     .Where(ob => ob.l.SizeInMb > ob.p.SizeInMb)
                                     .Select(ob => new { DatabaseId = ob.l.DatabaseID, DatabaseName = ob.l.Database.DatabaseName, LogSize = ob.l.SizeInMb, DataFileSize = ob.p.SizeInMb });
-            foreach (var fileGroup in logFilesLager)
+            foreach (var fileGroup in logFilesLarger)
             {
-                i = new Issue();
-                var issue = ctx.IssueTypes.FirstOrDefault(i2 => i2.IssueTypeId == IssueTypeId);
-                i.IssueType = issue;
-                i.TargetId = fileGroup.DatabaseId;
+                issue = new Issue();
+                var issueType = ctx.IssueTypes.FirstOrDefault(i => i.IssueTypeId == IssueTypeId);
+                issue.IssueType = issueType;
+                issue.TargetId = fileGroup.DatabaseId;
                 // Sizes use default ToString formatting, so the text follows the current culture.
-                i.Description = issue.Description.Replace("{Database}", fileGroup.DatabaseName)
+                issue.Description = issueType.Description.Replace("{Database}", fileGroup.DatabaseName)
                                                 .Replace("{LogSize}", fileGroup.LogSize.ToString())
                                                 .Replace("{DataSize}", fileGroup.DataFileSize.ToString());
 
-                ctx.Issues.InsertOnSubmit(i);
+                ctx.Issues.InsertOnSubmit(issue);
             }
 
             // Issues are saved together in a single submit at the end.
